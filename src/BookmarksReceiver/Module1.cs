@@ -50,41 +50,42 @@ internal partial class Module1
   [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
   unsafe public static extern void OutputDebugMessageFunc(sbyte* p0, int p1, sbyte* p2, uint p3, sbyte* p4, s_DebugStream* p5, uint p6, void* p7, sbyte* p8);
 
-  [DllImport("", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   unsafe public static extern std.l* ConcatenateStrings(std.l* p0, std.l* p1);
 
-  [DllImport("", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   unsafe public static extern void DisposeString(std.l* p0);
 
-  [DllImport("", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   unsafe public static extern std.l* AssignStringFromNative(std.l* p0, sbyte* p1);
 
-  [DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   unsafe public static extern void* AllocateMemory(uint p0);
 
-  [DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   public static extern int __CxxQueryExceptionSize();
 
-  [DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   unsafe public static extern int __CxxDetectRethrow(void* p0);
 
+  [DllImport("qsnative", CallingConvention = CallingConvention.Cdecl)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
   unsafe public static extern void* QSSYS_AllocBasic(uint p0);
 
-  [DllImport("", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   unsafe public static extern void _CxxThrowException(void* p0, _s__ThrowInfo* p1);
@@ -97,87 +98,92 @@ internal partial class Module1
   [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
   unsafe public static extern void ConvertQSSystemTimeToQSTime(s_QS_SystemTime* p0, s_QS_Time* p1);
 
-  [DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   unsafe public static extern void __CxxUnregisterExceptionObject(void* p0, int p1);
 
-  [DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   unsafe public static extern void delete(void* p0);
 
-  [DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   unsafe public static extern int strcpy_s(sbyte* p0, uint p1, sbyte* p2);
 
+  [DllImport("qsnative", CallingConvention = CallingConvention.Cdecl)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
   unsafe public static extern void QSSYS_FreeBasic(void* p0);
 
-  [DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   unsafe public static extern int __CxxExceptionFilter(void* p0, void* p1, int p2, void* p3);
 
-  [DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   unsafe public static extern void ReleaseNativeBlock(void* p0);
 
-  [DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   unsafe public static extern void* memset(void* p0, int p1, uint p2);
 
-  [DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   public static extern void _invalid_parameter_noinfo();
 
-  [DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   unsafe public static extern int __CxxRegisterExceptionObject(void* p0, void* p1);
 
+  [DllImport("qsnative", CallingConvention = CallingConvention.Cdecl)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
   unsafe public static extern void ConvertQSTimeToQSSystemTime(s_QS_Time* p0, s_QS_SystemTime* p1);
 
+  [DllImport("qsnative", CallingConvention = CallingConvention.Cdecl)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
   unsafe public static extern ulong QS_TimeToMillisecs(s_QS_Time* p0);
 
-  [DllImport("", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   unsafe public static extern std.exception* ExceptionAssign(std.exception* p0, std.exception* p1);
 
-  [DllImport("", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   unsafe public static extern std.exception* ExceptionAssignMessage(std.exception* p0, sbyte** p1);
 
-  [DllImport("", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   unsafe public static extern std.exception* ExceptionConstruct(std.exception* p0);
 
-  [DllImport("", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   unsafe public static extern void ExceptionDestruct(std.exception* p0);
 
+  [DllImport("qsnative", CallingConvention = CallingConvention.Cdecl)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
   unsafe public static extern long ConvertQSTimeToTimeT(s_QS_Time* p0);
 
+  [DllImport("qsnative", CallingConvention = CallingConvention.Cdecl)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
   unsafe public static extern void MillisecsToQS_Time(ulong p0, s_QS_Time* p1);
 
-  [DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   unsafe public static extern void* CopyMemory(void* p0, void* p1, uint p2);
@@ -186,7 +192,7 @@ internal partial class Module1
   [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
   unsafe public static extern void* _getFiberPtrId();
 
-  [DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   public static extern void _amsg_exit(int p0);
@@ -195,72 +201,72 @@ internal partial class Module1
   [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
   unsafe public static extern void __security_init_cookie();
 
-  [DllImport("", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   unsafe public static extern void Sleep(uint p0);
 
-  [DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   public static extern void ReportErrorWithException(string p0, Exception p1);
 
-  [DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   public static extern void ReportError(string p0);
 
-  [DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   public static extern void ResetErrorState();
 
-  [DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   public static extern void ChainException(Exception p0, Exception p1);
 
-  [DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   public static extern void RegisterUnloadHandler(System.EventHandler p0);
 
-  [DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   public static extern void _cexit();
 
-  [DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   public static extern void terminate();
 
-  [DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   unsafe public static extern int __FrameUnwindFilter(_EXCEPTION_POINTERS* p0);
 
-  [DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   unsafe public static extern void* _encode_pointer(void* p0);
 
-  [DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   unsafe public static extern void* _decode_pointer(void* p0);
 
-  [DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   unsafe public static extern void* _encoded_null();
 
-  [DllImport("", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   unsafe public static extern int LocalFileTimeToFileTime(_FILETIME* p0, _FILETIME* p1);
 
-  [DllImport("", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   unsafe public static extern int CloseHandle(void* p0);
@@ -273,6 +279,7 @@ internal partial class Module1
   [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
   unsafe public static extern void TerminateDebugEntity(s_DebugEntity* p0);
 
+  [DllImport("qsnative", CallingConvention = CallingConvention.Cdecl)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
   unsafe public static extern void TerminateDebugStream(s_DebugStream** p0);
@@ -281,12 +288,12 @@ internal partial class Module1
   [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
   unsafe public static extern e_QSR_RESULT InitializeDebugStream(s_DebugStream** p0, sbyte* p1, sbyte* p2);
 
-  [DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   public static extern int _purecall();
 
-  [DllImport("", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   unsafe public static extern void* CreateEventA(_SECURITY_ATTRIBUTES* p0, int p1, int p2, sbyte* p3);
@@ -299,22 +306,22 @@ internal partial class Module1
   [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
   unsafe public static extern e_QSR_RESULT GetLocalQS_Time(s_QS_Time* p0);
 
-  [DllImport("", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   unsafe public static extern int SetEvent(void* p0);
 
-  [DllImport("", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   unsafe public static extern uint WaitForSingleObject(void* p0, uint p1);
 
-  [DllImport("", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   unsafe public static extern sbyte* ExceptionWhat(std.exception* p0);
 
-  [DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   unsafe public static extern int strcat_s(sbyte* p0, uint p1, sbyte* p2);
@@ -323,22 +330,22 @@ internal partial class Module1
   [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
   unsafe public static extern void* QSSYS_NewBasic(void* p0, uint p1, int p2);
 
-  [DllImport("", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   unsafe public static extern uint WaitForMultipleObjects(uint p0, void** p1, int p2, uint p3);
 
-  [DllImport("", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   public static extern uint GetLastError();
 
-  [DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   unsafe public static extern int CompareStrings(sbyte* p0, sbyte* p1);
 
-  [DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   unsafe public static extern int vsprintf_s(sbyte* p0, uint p1, sbyte* p2, sbyte* p3);
@@ -347,21 +354,22 @@ internal partial class Module1
   [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
   unsafe public static extern void QSSYS_DeleteBasic(void* p0, int p1);
 
-  [DllImport("", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   public static extern uint GetTickCount();
 
-  [DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   unsafe public static extern void* __RTDynamicCast(void* p0, int p1, void* p2, void* p3, int p4);
 
-  [DllImport("", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+  [DllImport("qsnative", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged)]
   unsafe public static extern uint strlen(sbyte* p0);
 
+  [DllImport("qsnative", CallingConvention = CallingConvention.Cdecl)]
   [SuppressUnmanagedCodeSecurity]
   [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
   public static extern ulong QSR_GetTickCount();
@@ -403,23 +411,23 @@ internal static BookmarkDbField[] GetPredefinedBookmarkFields()
 {
 	BookmarkDbField[] __retval = null;
 	__retval = new BookmarkDbField[] {
-		new BookmarkDbField("BookmarkType", BookmarkDbFieldType.e_BookmarkDbFieldType_Integer, true, false, false, false, false, false, false),
-		new BookmarkDbField("BookmarkFlags", BookmarkDbFieldType.e_BookmarkDbFieldType_Integer),
-		new BookmarkDbField("StartMacroName", BookmarkDbFieldType.e_BookmarkDbFieldType_String),
-		new BookmarkDbField("StartMacroUniqueID", BookmarkDbFieldType.e_BookmarkDbFieldType_Integer),
-		new BookmarkDbField("StopMacroName", BookmarkDbFieldType.e_BookmarkDbFieldType_String),
-		new BookmarkDbField("StopMacroUniqueID", BookmarkDbFieldType.e_BookmarkDbFieldType_Integer),
-		new BookmarkDbField("MaxEditDialogs", BookmarkDbFieldType.e_BookmarkDbFieldType_Integer),
-		new BookmarkDbField("BookmarkColor", BookmarkDbFieldType.e_BookmarkDbFieldType_Integer),
-		new BookmarkDbField("AlarmType", BookmarkDbFieldType.e_BookmarkDbFieldType_Integer),
-		new BookmarkDbField("AlarmValue", BookmarkDbFieldType.e_BookmarkDbFieldType_Integer),
-		new BookmarkDbField("QS_DeviceAddress", BookmarkDbFieldType.e_BookmarkDbFieldType_String, true, false, false, false, false, false, false),
-		new BookmarkDbField("DeviceName", BookmarkDbFieldType.e_BookmarkDbFieldType_String, true, true, true, false, false, false, true),
-		new BookmarkDbField("SiteName", BookmarkDbFieldType.e_BookmarkDbFieldType_String, true, true, true, false, false, false, true),
-		new BookmarkDbField("ShortLocalTime", BookmarkDbFieldType.e_BookmarkDbFieldType_Integer, true, false, false, false, false, false, false),
-		new BookmarkDbField("LocalTime", BookmarkDbFieldType.e_BookmarkDbFieldType_Integer, false, true, true, false, false, false, true),
-		new BookmarkDbField("GMTime", BookmarkDbFieldType.e_BookmarkDbFieldType_Integer, false, true, true, false, false, false, true),
-		new BookmarkDbField("TimeZoneID", BookmarkDbFieldType.e_BookmarkDbFieldType_Integer)};
+		new BookmarkDbField("BookmarkType", BookmarkDbFieldType.eDbFieldNumber, true, false, false, false, false, false, false),
+		new BookmarkDbField("BookmarkFlags", BookmarkDbFieldType.eDbFieldNumber),
+		new BookmarkDbField("StartMacroName", BookmarkDbFieldType.eDbFieldString),
+		new BookmarkDbField("StartMacroUniqueID", BookmarkDbFieldType.eDbFieldNumber),
+		new BookmarkDbField("StopMacroName", BookmarkDbFieldType.eDbFieldString),
+		new BookmarkDbField("StopMacroUniqueID", BookmarkDbFieldType.eDbFieldNumber),
+		new BookmarkDbField("MaxEditDialogs", BookmarkDbFieldType.eDbFieldNumber),
+		new BookmarkDbField("BookmarkColor", BookmarkDbFieldType.eDbFieldNumber),
+		new BookmarkDbField("AlarmType", BookmarkDbFieldType.eDbFieldNumber),
+		new BookmarkDbField("AlarmValue", BookmarkDbFieldType.eDbFieldNumber),
+		new BookmarkDbField("QS_DeviceAddress", BookmarkDbFieldType.eDbFieldString, true, false, false, false, false, false, false),
+		new BookmarkDbField("DeviceName", BookmarkDbFieldType.eDbFieldString, true, true, true, false, false, false, true),
+		new BookmarkDbField("SiteName", BookmarkDbFieldType.eDbFieldString, true, true, true, false, false, false, true),
+		new BookmarkDbField("ShortLocalTime", BookmarkDbFieldType.eDbFieldNumber, true, false, false, false, false, false, false),
+		new BookmarkDbField("LocalTime", BookmarkDbFieldType.eDbFieldNumber, false, true, true, false, false, false, true),
+		new BookmarkDbField("GMTime", BookmarkDbFieldType.eDbFieldNumber, false, true, true, false, false, false, true),
+		new BookmarkDbField("TimeZoneID", BookmarkDbFieldType.eDbFieldNumber)};
 	return __retval;
 }
 
@@ -959,7 +967,7 @@ internal static bool DoesBookmarkMatchesCondition(BookmarkCondition pBookmarkCon
 	xDoc = new System.Xml.XmlDocument();
 	xDoc.XmlResolver = null;
 	xDoc.LoadXml(sBookmarkXml);
-	if (pBookmarkCondition.eOperator == e_BookmarkOperator.e_BookmarkOperator_Contains)
+	if (pBookmarkCondition.eOperator == e_BookmarkOperator.eContains)
 	{
 		xNode = xDoc.DocumentElement.SelectSingleNode(pBookmarkCondition.sFieldName);
 		if (xNode == null)
@@ -1091,7 +1099,7 @@ internal static bool CheckLogicConditionForBookmark(BookmarkLogicCondition pLogi
 			}
 		}
 	}
-	if (pLogicCondition.eLogicOperator == e_LogicOperator.e_LogicOperator_AND)
+	if (pLogicCondition.eLogicOperator == e_LogicOperator.eLogicAnd)
 	{
 		return bLogicAnd && bLogicOr;
 	}
@@ -1114,7 +1122,7 @@ internal static unsafe void GetNotificationTypeFromSettings(string strBookmarkSe
 	if (xNode == null)
 		return;
 	*eBookmarkReaction = (BookmarkReaction)Convert.ToInt32(xNode.InnerText);
-	if (*eBookmarkReaction != BookmarkReaction.e_BookmarkReaction_Tooltip)
+	if (*eBookmarkReaction != BookmarkReaction.eDisplayFadingDialog)
 		return;
 	xTemp = xDoc.DocumentElement.SelectSingleNode("TimeToDisplayBookmark");
 	if (xTemp == null)
@@ -2615,6 +2623,266 @@ internal static unsafe e_QSR_RESULT BM_UpdateListOfSites(s_QSR_InternalDll* hBM,
 	CbmBookmarkBase* pDll = (CbmBookmarkBase*)hBM;
 	e_QSR_RESULT __retval = (pDll != null) ? xo(pDll, paSites, nSites) : e_QSR_RESULT.QSR_RESULT_ERR_INVALID_CALL;
 	return __retval;
+}
+
+internal const int BookmarksPortNumber = 7070;
+
+internal static unsafe DateTime ConvertQsTimeToDateTime(s_QS_Time* pTime)
+{
+	s_QS_SystemTime sysTime;
+	ConvertQSTimeToQSSystemTime(pTime, &sysTime);
+	DateTime __retval = new DateTime(sysTime.wYear, sysTime.wMonth, sysTime.wDay, sysTime.wHour, sysTime.wMinute, sysTime.wSecond, sysTime.wMilliseconds);
+	return __retval;
+}
+
+internal static unsafe e_QSR_RESULT BM_Initialize(sbyte* szBookmarkSettings, void* pfnCallback, void* pCallbackContext, uint nContextID, s_BM_DriverInformation* pDriverInformation, s_QSR_InternalDll** phBM)
+{
+	CbmBookmarksReceiver* pReceiver = null;
+	string strBookmarkSettings = null;
+	System.Xml.XmlDocument xDoc = null;
+	System.Xml.XmlNodeList xList = null;
+	BookmarkAlarmAndMacroCondition[] aConditions = null;
+	std.bs* pList = null;
+	std.bv._Node* pHead = null;
+	CbmBookmarksServer pServer = null;
+	CbmBookmarksClient pClient = null;
+	if ((szBookmarkSettings == null) || (pfnCallback == null) || (phBM == null))
+		return e_QSR_RESULT.QSR_RESULT_ERR_INVALID_CALL;
+	strBookmarkSettings = new string(szBookmarkSettings);
+	pReceiver = (CbmBookmarksReceiver*)AllocateMemory(1124u);
+	memset((void*)pReceiver, 0, 1124u);
+	if (!GetBookmarkDbFromSettings(strBookmarkSettings, (e_QS_SiteType*)((nint)pReceiver + 784), (s_QS_SiteID*)((nint)pReceiver + 788), (sbyte*)((nint)pReceiver + 868), (byte*)((nint)pReceiver + 796)))
+	{
+		delete((void*)pReceiver);
+		return e_QSR_RESULT.QSR_RESULT_ERR_INVALID_CALL;
+	}
+	GetNotificationTypeFromSettings(strBookmarkSettings, (BookmarkReaction*)((nint)pReceiver + 812), (uint*)((nint)pReceiver + 816));
+	xDoc = new System.Xml.XmlDocument();
+	xDoc.XmlResolver = null;
+	xDoc.LoadXml(strBookmarkSettings);
+	xList = xDoc.DocumentElement.SelectNodes("AlarmAndMacroCondition");
+	aConditions = new BookmarkAlarmAndMacroCondition[xList.Count];
+	for (int i = 0; i < xList.Count; i++)
+	{
+		aConditions[i] = ConvertXmlNodeToBookmarkAlarmAndMacroCondition(xList[i]);
+	}
+	*((void**)((nint)pReceiver + 864)) = GCHandle.ToIntPtr(GCHandle.Alloc(aConditions)).ToPointer();
+	*((void**)((nint)pReceiver + 40)) = pfnCallback;
+	*((void**)((nint)pReceiver + 44)) = pCallbackContext;
+	*((void**)((nint)pReceiver + 560)) = (void*)pReceiver;
+	// the message queue: an empty list and its lock, and the events that wake the queue's thread
+	pList = (std.bs*)((nint)pReceiver + 8);
+	*((std._Aux_cont**)pList) = AllocateAuxContainer((std.bx*)((nint)pList + 4), 1u);
+	InitializeAuxContainer(*((std._Aux_cont**)pList), (std._Container_base_aux*)pList);
+	pHead = AllocateTreeNodes((std.bz*)((nint)pList + 8), 1u);
+	AssignTreeNodeLink((std.ca*)((nint)pList + 12), GetTreeLeftLink(pHead), &pHead);
+	AssignTreeNodeLink((std.ca*)((nint)pList + 12), GetTreeRightLink(pHead), &pHead);
+	*((std.bv._Node**)((nint)pList + 20)) = pHead;
+	*((void**)((nint)pReceiver + 36)) = CreateEventA(null, 0, 1, null);
+	*((void**)((nint)pReceiver + 772)) = CreateEventA(null, 0, 0, null);
+	*((void**)((nint)pReceiver + 780)) = CreateEventA(null, 0, 1, null);
+	new Thread(new ParameterizedThreadStart(RunMessageQueue)).Start(new IntPtr((void*)pReceiver));
+	// the bookmark database site runs the server, the other sites connect to it
+	((IBookmarksInterface*)((nint)pReceiver + 852))->pfnOnMessageReceived = (void*)(delegate*<IBookmarksInterface*, string, void>)&OnBookmarkReceived;
+	if (*((int*)((nint)pReceiver + 808)) == 0)
+		pServer = new CbmBookmarksServer(BookmarksPortNumber, (IBookmarksInterface*)((nint)pReceiver + 852), null);
+	else
+		pClient = new CbmBookmarksClient((byte*)((nint)pReceiver + 796), BookmarksPortNumber, (IBookmarksInterface*)((nint)pReceiver + 852), null);
+	AllocateServerHandle((bq*)((nint)pReceiver + 856), pServer);
+	AllocateClientHandle((br*)((nint)pReceiver + 860), pClient);
+	if (pServer != null)
+		pServer.Start();
+	else
+		pClient.Start();
+	if (pDriverInformation != null)
+		InitializeDriverInformation(pReceiver, pDriverInformation);
+	*phBM = (s_QSR_InternalDll*)pReceiver;
+	return PostBookmarkMessage((CbmBookmarkBase*)pReceiver, CbmBookmarkBase.MessageID.ME_MsgInitialize, nContextID, null, 0u);
+}
+
+internal static unsafe e_QSR_RESULT BM_Ping(s_QSR_InternalDll* hBM, uint nContextID)
+{
+	CbmBookmarkBase* pDll = (CbmBookmarkBase*)hBM;
+	e_QSR_RESULT __retval = (pDll != null) ? PostBookmarkMessage(pDll, CbmBookmarkBase.MessageID.ME_MsgPing, nContextID, null, 0u) : e_QSR_RESULT.QSR_RESULT_ERR_INVALID_CALL;
+	return __retval;
+}
+
+// the receiver's IBookmarksInterface: a bookmark from the server or from a client
+internal static unsafe void OnBookmarkReceived(IBookmarksInterface* @this, string sBookmarkXml)
+{
+	CbmBookmarksReceiver* pReceiver = (CbmBookmarksReceiver*)((nint)@this - 852);
+	GCHandle hConditions = GCHandle.FromIntPtr(new IntPtr(*((void**)((nint)pReceiver + 864))));
+	CbmBookmarksServer pServer = GetServerHandleTarget((bq*)((nint)pReceiver + 856));
+	if (pServer != null)
+		pServer.SendMessage(sBookmarkXml);
+	byte[] aBookmark = System.Text.Encoding.UTF8.GetBytes(AddMatchedAlarmAndMacroConditions((BookmarkAlarmAndMacroCondition[])hConditions.Target, sBookmarkXml) + "\0");
+	fixed (byte* pBookmark = aBookmark)
+	{
+		PostBookmarkMessage((CbmBookmarkBase*)pReceiver, CbmBookmarkBase.MessageID.ME_EventBookmark, 0u, (void*)pBookmark, (uint)aBookmark.Length);
+	}
+}
+
+// the bookmark XML with each alarm and macro condition that it matches
+internal static string AddMatchedAlarmAndMacroConditions(BookmarkAlarmAndMacroCondition[] aConditions, string sBookmarkXml)
+{
+	System.Xml.XmlDocument xDoc = new System.Xml.XmlDocument();
+	xDoc.XmlResolver = null;
+	xDoc.LoadXml(sBookmarkXml);
+	foreach (BookmarkAlarmAndMacroCondition pCondition in aConditions)
+	{
+		if (CheckLogicConditionForBookmark(pCondition.pLogicCondition, sBookmarkXml))
+			xDoc.DocumentElement.AppendChild(ConvertBookmarkAlarmAndMacroConditionToXmlNode(xDoc, pCondition));
+	}
+	return xDoc.InnerXml;
+}
+
+internal static unsafe e_QSR_RESULT PostBookmarkMessage(CbmBookmarkBase* @this, CbmBookmarkBase.MessageID eMessageID, uint nContextID, void* pPayload, uint nPayloadSize)
+{
+	CbmBookmarkBase.Message* pMessage = (CbmBookmarkBase.Message*)AllocateMemory(32u + nPayloadSize);
+	memset((void*)pMessage, 0, 32u);
+	*((int*)((nint)pMessage + 4)) = (int)eMessageID;
+	*((CbmBookmarkBase**)((nint)pMessage + 8)) = @this;
+	*((int*)((nint)pMessage + 12)) = (int)nContextID;
+	StampMessageTime(pMessage);
+	*((int*)((nint)pMessage + 28)) = (int)((eMessageID < CbmBookmarkBase.MessageID.ME_EventSiteDown) ? CbmBookmarkBase.Message.e_MessagePriority.ePriorityHigh : CbmBookmarkBase.Message.e_MessagePriority.ePriorityNormal);
+	CopyMemory((void*)GetMessagePayload(pMessage), pPayload, nPayloadSize);
+	if (!EnqueueMessage((bp*)((nint)@this + 4), pMessage))
+	{
+		adp(pMessage);
+		return e_QSR_RESULT.QSR_RESULT_ERR_INVALID_CALL;
+	}
+	SignalBookmarkEvents(@this);
+	return e_QSR_RESULT.QSR_RESULT_OK;
+}
+
+// the queue's thread: dispatches the messages until the terminate message, then frees the receiver
+internal static unsafe void RunMessageQueue(object pReceiver)
+{
+	CbmBookmarkBase* pThis = (CbmBookmarkBase*)((IntPtr)pReceiver).ToPointer();
+	CbmBookmarkBase.Message* pMessage = null;
+	bool bTerminated = false;
+	while (!bTerminated)
+	{
+		WaitForSingleObject(*((void**)((nint)pThis + 772)), uint.MaxValue);
+		while (!bTerminated && ((pMessage = DequeueMessage((bp*)((nint)pThis + 4))) != null))
+		{
+			bTerminated = *((int*)((nint)pMessage + 4)) == (int)CbmBookmarkBase.MessageID.ME_MsgTerminate;
+			DispatchBookmarkMessage(pThis, (uint)pMessage, *((CbmBookmarkBase**)((nint)pMessage + 8)));
+		}
+	}
+	FreeServerHandle((bq*)((nint)pThis + 856));
+	FreeClientHandle((br*)((nint)pThis + 860));
+	GCHandle.FromIntPtr(new IntPtr(*((void**)((nint)pThis + 864)))).Free();
+	ClearMessageTree((std.bs*)((nint)pThis + 8));
+	DestroyTreeHead((std.bt*)((nint)pThis + 8));
+	CloseHandle(*((void**)((nint)pThis + 36)));
+	CloseHandle(*((void**)((nint)pThis + 772)));
+	CloseHandle(*((void**)((nint)pThis + 780)));
+	delete((void*)pThis);
+}
+
+// calls back the host
+internal static unsafe void xz(CbmBookmarkBase* @this, uint nMessageID, e_QSR_RESULT eResult, uint nContextID, uint nDSPnumber, e_QS_DeviceType eDeviceType, uint nDeviceID, void* pMoreInfo)
+{
+	((delegate* unmanaged[Cdecl]<void*, uint, e_QSR_RESULT, uint, uint, e_QS_DeviceType, uint, void*, void>)(*((void**)((nint)@this + 40))))(*((void**)((nint)@this + 44)), nMessageID, eResult, nContextID, nDSPnumber, eDeviceType, nDeviceID, pMoreInfo);
+}
+
+internal static unsafe void yd(CbmBookmarkBase* pBookmark, CbmBookmarkBase.Message* pMessage)
+{
+	switch ((CbmBookmarkBase.MessageID)(*((int*)((nint)pMessage + 4))))
+	{
+	case CbmBookmarkBase.MessageID.ME_MsgInitialize:
+		HandleInitializeMessage((CbmMsgInitialize*)pMessage);
+		adp(pMessage);
+		break;
+	case CbmBookmarkBase.MessageID.ME_MsgTerminate:
+		HandleTerminateMessage((CbmMsgTerminate*)pMessage);
+		ReleaseTerminateMessage((CbmMsgTerminate*)pMessage);
+		break;
+	case CbmBookmarkBase.MessageID.ME_MsgPing:
+		HandlePingMessage((CbmMsgPing*)pMessage);
+		ReleasePingMessage((CbmMsgPing*)pMessage);
+		break;
+	case CbmBookmarkBase.MessageID.ME_EventSiteDown:
+		HandleSiteDownEvent((CbmEventSiteDown*)pMessage);
+		ProcessSiteDownEvent((CbmEventSiteDown*)pMessage);
+		RaiseBookmarkEvent(pBookmark, (uint)CbmBookmarkBase.MessageID.ME_EventSiteDown, 0u, default(e_QS_DeviceType), (void*)GetMessagePayload(pMessage), 0u);
+		ReleaseSiteDownMessage((CbmEventSiteDown*)pMessage);
+		break;
+	case CbmBookmarkBase.MessageID.ME_EventBookmark:
+		HandleBookmarkEvent((CbmEventBookmark*)pMessage);
+		RaiseBookmarkEvent(pBookmark, (uint)CbmBookmarkBase.MessageID.ME_EventBookmark, 0u, default(e_QS_DeviceType), (void*)GetMessagePayload(pMessage), 0u);
+		adp(pMessage);
+		break;
+	}
+}
+
+// release the messages left in the queue
+internal static unsafe void yp(CbmBookmarkBase* @this)
+{
+	CbmBookmarkBase.Message* pMessage = null;
+	while ((pMessage = DequeueMessage((bp*)((nint)@this + 4))) != null)
+	{
+		adp(pMessage);
+	}
+}
+
+internal static unsafe void yq(CbmBookmarkBase* @this)
+{
+	ClearMessageQueue((bp*)((nint)@this + 4));
+}
+
+// reset the number of signals
+internal static unsafe void yr(CbmBookmarkBase* @this)
+{
+	if (WaitForSingleObject(*((void**)((nint)@this + 780)), 10000u) == 0u)
+	{
+		*((int*)((nint)@this + 776)) = 0;
+		SetEvent(*((void**)((nint)@this + 780)));
+	}
+}
+
+internal static unsafe e_QSR_RESULT xn(CbmBookmarkBase* @this, uint nContextID)
+{
+	DestroyServerHandle((CbmBookmarksReceiver*)@this);
+	DestroyClientHandle((CbmBookmarksReceiver*)@this);
+	return PostBookmarkMessage(@this, CbmBookmarkBase.MessageID.ME_MsgTerminate, nContextID, null, 0u);
+}
+
+// the host's list of sites: an event when the bookmark database site is not in it
+internal static unsafe e_QSR_RESULT xo(CbmBookmarkBase* @this, s_SiteEx* paSites, int nSites)
+{
+	for (int i = 0; i < nSites; i++)
+	{
+		if ((paSites[i].SiteID.Part1 == ((s_QS_SiteID*)((nint)@this + 788))->Part1) && (paSites[i].SiteID.Part2 == ((s_QS_SiteID*)((nint)@this + 788))->Part2))
+			return e_QSR_RESULT.QSR_RESULT_OK;
+	}
+	return PostBookmarkMessage(@this, CbmBookmarkBase.MessageID.ME_EventSiteDown, 0u, (void*)((nint)@this + 788), 8u);
+}
+
+// insert a message before the first message of a lower priority
+internal static unsafe void aaf(bp* @this, CbmBookmarkBase.Message* pMessage)
+{
+	std.bs* pList = (std.bs*)((nint)@this + 4);
+	std.bv._Node* pHead = *((std.bv._Node**)((nint)pList + 20));
+	std.bv._Node* pNext = *GetTreeLeftLink(pHead);
+	while ((pNext != pHead) && (GetMessagePriority(*GetTreeMessageValue(pNext)) >= GetMessagePriority(pMessage)))
+	{
+		pNext = *GetTreeLeftLink(pNext);
+	}
+	std.bv._Node* pPrev = *GetTreeRightLink(pNext);
+	std.bv._Node* pNode = AllocateTreeNodes((std.bz*)((nint)pList + 8), 1u);
+	AssignTreeNodeLink((std.ca*)((nint)pList + 12), GetTreeLeftLink(pNode), &pNext);
+	AssignTreeNodeLink((std.ca*)((nint)pList + 12), GetTreeRightLink(pNode), &pPrev);
+	AssignMessagePointer((std.CopyAssignHelperA*)((nint)pList + 16), GetTreeMessageValue(pNode), &pMessage);
+	*GetTreeLeftLink(pPrev) = pNode;
+	*GetTreeRightLink(pNext) = pNode;
+	*((int*)((nint)pList + 24)) = *((int*)((nint)pList + 24)) + 1;
+}
+
+internal static unsafe void adp(CbmBookmarkBase.Message* @this)
+{
+	delete((void*)@this);
 }
   #endregion
 }

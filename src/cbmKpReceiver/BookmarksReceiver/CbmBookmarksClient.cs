@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 
 
@@ -29,6 +31,52 @@ public partial class CbmBookmarksClient : IDisposable
         this.m_pThreadEvent = new AutoResetEvent(true);
     }
 
+    // start the socket thread, which connects to the server
+    public void Start()
+    {
+        this.m_bRunning = true;
+        this.m_pSocketThread = new Thread(new ThreadStart(SocketThread));
+        this.m_pSocketThread.Start();
+    }
+
+    // send a message to the server, false when not connected
+    public bool SendMessage(string sMessage)
+    {
+        bool bRetVal = false;
+        this.m_pSyncEvent.WaitOne();
+        if (this.m_TcpClient != null)
+        {
+            try
+            {
+                BinaryWriter pWriter = new BinaryWriter(this.m_TcpClient.GetStream(), Encoding.UTF8);
+                pWriter.Write(sMessage);
+                pWriter.Flush();
+                bRetVal = true;
+            }
+            catch (IOException)
+            {
+                // the server dropped, the socket thread connects again
+                this.m_TcpClient.Close();
+                this.m_TcpClient = null;
+            }
+        }
+        this.m_pSyncEvent.Set();
+        return (bRetVal);
+    }
+
+    // stop the socket thread and close the socket
+    public void Destroy()
+    {
+        this.m_bRunning = false;
+        this.m_pThreadEvent.WaitOne();
+        if (this.m_TcpClient != null)
+        {
+            this.m_TcpClient.Close();
+            this.m_TcpClient = null;
+        }
+        this.m_pThreadEvent.Set();
+    }
+
     #endregion public members
 
     #region private members
@@ -48,6 +96,38 @@ public partial class CbmBookmarksClient : IDisposable
     #region private functions
     private void FreeDynamicMemory()
     {
+    }
+
+    private bool CreateTcpClient()
+    {
+        try
+        {
+            this.m_TcpClient = new TcpClient(this.m_sServerIp, this.m_nPortNumber);
+        }
+        catch (SocketException)
+        {
+            this.m_TcpClient = null;
+            return (false);
+        }
+        return (true);
+    }
+
+    // read the messages that the server sent
+    private unsafe void HandleSocketEvent()
+    {
+        BinaryReader pReader;
+        if (this.m_TcpClient.Client.Available == 0)
+        {
+            // the server closed the connection, connect again
+            this.m_TcpClient.Close();
+            this.m_TcpClient = null;
+            return;
+        }
+        pReader = new BinaryReader(this.m_TcpClient.GetStream(), Encoding.UTF8);
+        do
+        {
+            IBookmarksInterface.OnMessageReceived(this.m_pCallbacksInterface, pReader.ReadString());
+        } while (this.m_TcpClient.Client.Available > 0);
     }
 
     private unsafe void SocketThread()
@@ -81,6 +161,8 @@ public partial class CbmBookmarksClient : IDisposable
                 HandleSocketEvent();
             }
             this.m_pSyncEvent.Set();
+            // let a thread that waits to send take the socket
+            System.Threading.Thread.Sleep(1);
         } //end while(m_bRunning)
         this.m_pThreadEvent.Set();
     }
