@@ -24,8 +24,12 @@ public class DbFieldsTests
     public void PredefinedFieldsAreNumbersButForNamesAndTheAddress()
     {
         string[] aStrings = { "StartMacroName", "StopMacroName", "QS_DeviceAddress", "DeviceName", "SiteName" };
-        foreach (BookmarkDbField pField in Module1.GetPredefinedBookmarkFields())
+        BookmarkDbField[] aFields = Module1.GetPredefinedBookmarkFields();
+        foreach (BookmarkDbField pField in aFields)
             Assert.Equal(aStrings.Contains(pField.sFieldName) ? BookmarkDbFieldType.eDbFieldString : BookmarkDbFieldType.eDbFieldNumber, pField.eFieldType);
+        Assert.Equal(new[] { "BookmarkType", "QS_DeviceAddress", "DeviceName", "SiteName", "ShortLocalTime" }, aFields.Where(f => f.bSearchable).Select(f => f.sFieldName));
+        Assert.Equal(new[] { "DeviceName", "SiteName", "LocalTime", "GMTime" }, aFields.Where(f => f.bShowInList && f.bShowInPopup && f.bShowInCaseReport).Select(f => f.sFieldName));
+        Assert.DoesNotContain(aFields, f => f.bShowInList != f.bShowInPopup || f.bManuallyEntered || f.bMustEnterData || f.bEditable);
     }
 
     [Fact]
