@@ -2744,6 +2744,7 @@ internal static unsafe e_QSR_RESULT PostBookmarkMessage(CbmBookmarkBase* @this, 
 	*((CbmBookmarkBase**)((nint)pMessage + 8)) = @this;
 	*((int*)((nint)pMessage + 12)) = (int)nContextID;
 	StampMessageTime(pMessage);
+	// the host's messages go before the driver's events
 	*((int*)((nint)pMessage + 28)) = (int)((eMessageID < CbmBookmarkBase.MessageID.ME_EventSiteDown) ? CbmBookmarkBase.Message.e_MessagePriority.ePriorityHigh : CbmBookmarkBase.Message.e_MessagePriority.ePriorityNormal);
 	CopyMemory((void*)GetMessagePayload(pMessage), pPayload, nPayloadSize);
 	if (!EnqueueMessage((bp*)((nint)@this + 4), pMessage))
@@ -2852,12 +2853,13 @@ internal static unsafe e_QSR_RESULT xn(CbmBookmarkBase* @this, uint nContextID)
 // the host's list of sites: an event when the bookmark database site is not in it
 internal static unsafe e_QSR_RESULT xo(CbmBookmarkBase* @this, s_SiteEx* paSites, int nSites)
 {
+	s_QS_SiteID* pSiteID = (s_QS_SiteID*)((nint)@this + 788);
 	for (int i = 0; i < nSites; i++)
 	{
-		if ((paSites[i].SiteID.Part1 == ((s_QS_SiteID*)((nint)@this + 788))->Part1) && (paSites[i].SiteID.Part2 == ((s_QS_SiteID*)((nint)@this + 788))->Part2))
+		if ((paSites[i].SiteID.Part1 == pSiteID->Part1) && (paSites[i].SiteID.Part2 == pSiteID->Part2))
 			return e_QSR_RESULT.QSR_RESULT_OK;
 	}
-	return PostBookmarkMessage(@this, CbmBookmarkBase.MessageID.ME_EventSiteDown, 0u, (void*)((nint)@this + 788), 8u);
+	return PostBookmarkMessage(@this, CbmBookmarkBase.MessageID.ME_EventSiteDown, 0u, (void*)pSiteID, 8u);
 }
 
 // insert a message before the first message of a lower priority
