@@ -1,24 +1,30 @@
-// The host's part, to try the receiver driver: loads the settings, starts the driver, hands it a
-// list of sites, terminates it, and prints what the driver calls back. The driver keeps the
-// 32-bit layout of the C++ module, so this runs on a 32-bit runtime only.
+// The host's part, to try the receiver driver: loads the settings, starts the driver and keeps it
+// loaded until Enter, then pings it, hands it a list of sites and terminates it, and prints what the
+// driver calls back. The driver keeps the 32-bit layout of the C++ module, so this runs on a 32-bit
+// runtime only (example/run-driver).
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Runtime.InteropServices;
-using System.Threading;
 
 unsafe class BookmarksHostExample
 {
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     delegate void HostCallback(IntPtr pContext, uint nMessageID, e_QSR_RESULT eResult, uint nContextID, uint nDSPnumber, e_QS_DeviceType eDeviceType, uint nDeviceID, IntPtr pMoreInfo);
 
-    static readonly AutoResetEvent Called = new AutoResetEvent(false);
+    static readonly BlockingCollection<uint> Calls = new BlockingCollection<uint>();
+
+    static void WaitFor(CbmBookmarkBase.MessageID eMessageID)
+    {
+        while (Calls.Take() != (uint)eMessageID) ;
+    }
 
     static void OnDriverCall(IntPtr pContext, uint nMessageID, e_QSR_RESULT eResult, uint nContextID, uint nDSPnumber, e_QS_DeviceType eDeviceType, uint nDeviceID, IntPtr pMoreInfo)
     {
         Console.WriteLine("host called back: {0}, {1}, context {2}", (CbmBookmarkBase.MessageID)nMessageID, eResult, nContextID);
         if (nMessageID == (uint)CbmBookmarkBase.MessageID.ME_EventBookmark)
             Console.WriteLine(Marshal.PtrToStringAnsi(pMoreInfo));
-        Called.Set();
+        Calls.Add(nMessageID);
     }
 
     static int Main(string[] args)
@@ -36,13 +42,18 @@ unsafe class BookmarksHostExample
         Console.WriteLine("BM_Initialize: " + eResult);
         if (eResult != e_QSR_RESULT.QSR_RESULT_OK)
             return 1;
-        Called.WaitOne();
+        WaitFor(CbmBookmarkBase.MessageID.ME_MsgInitialize);
+        // a peer site's client may send a bookmark to port 7070 meanwhile
+        Console.WriteLine("Press Enter to stop the driver.");
+        Console.ReadLine();
+        Console.WriteLine("BM_Ping: " + Module1.BM_Ping(hBM, 2u));
+        WaitFor(CbmBookmarkBase.MessageID.ME_MsgPing);
         // the bookmark database site (1, 2) is not in the list: the driver raises a site-down event
         s_SiteEx site = new s_SiteEx { SiteID = new s_QS_SiteID { Part1 = 3, Part2 = 4 } };
         Console.WriteLine("BM_UpdateListOfSites: " + Module1.BM_UpdateListOfSites(hBM, &site, 1));
-        Called.WaitOne();
-        Console.WriteLine("BM_Terminate: " + Module1.BM_Terminate(hBM, 2u));
-        Called.WaitOne();
+        WaitFor(CbmBookmarkBase.MessageID.ME_EventSiteDown);
+        Console.WriteLine("BM_Terminate: " + Module1.BM_Terminate(hBM, 3u));
+        WaitFor(CbmBookmarkBase.MessageID.ME_MsgTerminate);
         Marshal.FreeHGlobal(szSettings);
         GC.KeepAlive(pCallback);
         return 0;
