@@ -1069,7 +1069,7 @@ internal static bool CheckLogicConditionForBookmark(BookmarkLogicCondition pLogi
 		return false;
 	if ((pLogicCondition.aLogicAndConditions == null) || (pLogicCondition.aLogicAndConditions.Length == 0))
 	{
-		bLogicAnd = true;
+		bLogicAnd = (pLogicCondition.eLogicOperator == e_LogicOperator.eLogicAnd);
 	}
 	else
 	{
@@ -1085,7 +1085,8 @@ internal static bool CheckLogicConditionForBookmark(BookmarkLogicCondition pLogi
 	}
 	if ((pLogicCondition.aLogicOrConditions == null) || (pLogicCondition.aLogicOrConditions.Length == 0))
 	{
-		bLogicOr = true;
+		// an empty list leaves the other one to decide, and no conditions match every bookmark
+		bLogicOr = bLogicAnd || (pLogicCondition.aLogicAndConditions == null) || (pLogicCondition.aLogicAndConditions.Length == 0);
 	}
 	else
 	{

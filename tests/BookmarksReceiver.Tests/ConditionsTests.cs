@@ -18,7 +18,7 @@ public class ConditionsTests
         BookmarkCondition pCopy = new BookmarkCondition();
         pCopy.FromXml(pRange.ToXml(xDoc));
         Assert.True(pCopy.Equals(pRange));
-        Assert.Equal("(AlarmValue > 3 and AlarmValue < 9)", pCopy.ToString());
+        Assert.Equal("(AlarmValue > '3' and AlarmValue < '9')", pCopy.ToString());
 
         BookmarkLogicCondition pLogic = new BookmarkLogicCondition
         {
@@ -29,7 +29,7 @@ public class ConditionsTests
         BookmarkLogicCondition pLogicCopy = new BookmarkLogicCondition();
         pLogicCopy.FromXml(pLogic.ToXml());
         Assert.Equal(e_LogicOperator.eLogicOr, pLogicCopy.eLogicOperator);
-        Assert.Equal("Bookmark[((AlarmValue > 3 and AlarmValue < 9)) or (DeviceName = 'Gate camera' or AlarmValue > 7)]", pLogicCopy.ToXPathQuery());
+        Assert.Equal("Bookmark[((AlarmValue > '3' and AlarmValue < '9')) or (DeviceName = 'Gate camera' or AlarmValue > '7')]", pLogicCopy.ToXPathQuery());
         Assert.True(Module1.CheckLogicConditionForBookmark(pLogicCopy, Bookmark));
         Assert.True(Module1.DoesBookmarkMatchesCondition(pRange.ToXml(xDoc), Bookmark));
     }
@@ -39,6 +39,7 @@ public class ConditionsTests
     [InlineData(e_BookmarkOperator.eNotEqual, "Gate camera", null, false)]
     [InlineData(e_BookmarkOperator.eContains, "camera", null, true)]
     [InlineData(e_BookmarkOperator.eEqual, "", null, false)]
+    [InlineData(e_BookmarkOperator.eNotEqual, "Gate camera's", null, true)]
     public void EachOperatorMatchesTheDeviceName(e_BookmarkOperator eOperator, string sValue, string sSecondValue, bool bExpected)
     {
         Assert.Equal(bExpected, Module1.DoesBookmarkMatchesCondition(Condition("DeviceName", eOperator, sValue, sSecondValue), Bookmark));
@@ -73,6 +74,12 @@ public class ConditionsTests
         Assert.True(Module1.CheckLogicConditionForBookmark(pLogic, Bookmark));
         pLogic.aLogicAndConditions = new[] { Condition("AlarmValue", e_BookmarkOperator.eEqual, "6") };
         Assert.False(Module1.CheckLogicConditionForBookmark(pLogic, Bookmark));
+        // an empty list leaves the other one to decide
+        pLogic.aLogicOrConditions = new BookmarkCondition[0];
+        Assert.False(Module1.CheckLogicConditionForBookmark(pLogic, Bookmark));
+        pLogic.aLogicAndConditions = new BookmarkCondition[0];
+        pLogic.aLogicOrConditions = new[] { Condition("DeviceName", e_BookmarkOperator.eEqual, "Lobby") };
+        Assert.False(Module1.CheckLogicConditionForBookmark(pLogic, Bookmark));
         Assert.True(Module1.CheckLogicConditionForBookmark(new BookmarkLogicCondition(), Bookmark));
         Assert.False(Module1.CheckLogicConditionForBookmark(null, Bookmark));
     }
@@ -81,7 +88,9 @@ public class ConditionsTests
     public void XPathQueryOfOneListOrNone()
     {
         BookmarkLogicCondition pLogic = new BookmarkLogicCondition { aLogicOrConditions = new[] { Condition("AlarmValue", e_BookmarkOperator.eSmaller, "2"), Condition("DeviceName", e_BookmarkOperator.eNotEqual, "Lobby") } };
-        Assert.Equal("Bookmark[AlarmValue < 2 or DeviceName != 'Lobby']", pLogic.ToXPathQuery());
+        Assert.Equal("Bookmark[AlarmValue < '2' or DeviceName != 'Lobby']", pLogic.ToXPathQuery());
+        pLogic.aLogicOrConditions[0] = Condition("DeviceName", e_BookmarkOperator.eContains, "Gate");
+        Assert.Equal("Bookmark[contains(DeviceName, 'Gate') or DeviceName != 'Lobby']", pLogic.ToXPathQuery());
         Assert.Equal("", new BookmarkLogicCondition { aLogicAndConditions = new[] { Condition("", e_BookmarkOperator.eEqual, "x") } }.ToXPathQuery());
     }
 
@@ -101,7 +110,7 @@ public class ConditionsTests
         xDoc.LoadXml("<Root><Other/><BookmarkCondition><FieldValue>7</FieldValue></BookmarkCondition></Root>");
         BookmarkCondition pCondition = Condition("AlarmValue", e_BookmarkOperator.eBigger, "1");
         pCondition.FromXml(xDoc.DocumentElement.FirstChild);
-        Assert.Equal("AlarmValue > 1", pCondition.ToString());
+        Assert.Equal("AlarmValue > '1'", pCondition.ToString());
         pCondition.FromXml(xDoc.DocumentElement.LastChild);
         Assert.Equal(("", e_BookmarkOperator.eEqual, "7", ""), (pCondition.sFieldName, pCondition.eOperator, pCondition.sValue, pCondition.sSecondValue));
     }

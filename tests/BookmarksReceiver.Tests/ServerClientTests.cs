@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
@@ -100,6 +101,43 @@ public unsafe class ServerClientTests
         Assert.Equal("two", Next(pServerCallbacks));
         Destroy(pServer.Destroy);
         Destroy(pClient.Destroy);
+    }
+
+    [Fact]
+    public void SocketThreadsOutliveAPeerThatDropsMidMessageAndAClientWithNoAddress()
+    {
+        byte[] aTruncated = { 10, (byte)'<', (byte)'B' };
+        int nPort = FreePort();
+        IBookmarksInterface* pServerCallbacks = NewCallbacks();
+        CbmBookmarksServer pServer = new CbmBookmarksServer(nPort, pServerCallbacks, null);
+        pServer.Start();
+        TcpClient pDropped = new TcpClient("127.0.0.1", nPort);
+        pDropped.Client.Send(aTruncated);
+        pDropped.Close();
+        CbmBookmarksClient pClient = StartClient(nPort, NewCallbacks());
+        Send(pClient, "after");
+        Assert.Equal("after", Next(pServerCallbacks));
+        Destroy(pClient.Destroy);
+        Destroy(pServer.Destroy);
+
+        // the client connects again after its server dropped
+        TcpListener pListener = new TcpListener(IPAddress.Loopback, nPort);
+        pListener.Start();
+        IBookmarksInterface* pClientCallbacks = NewCallbacks();
+        pClient = StartClient(nPort, pClientCallbacks);
+        Socket pSocket = pListener.AcceptSocket();
+        pSocket.Send(aTruncated);
+        pSocket.Close();
+        pSocket = pListener.AcceptSocket();
+        new BinaryWriter(new NetworkStream(pSocket)).Write("after");
+        Assert.Equal("after", Next(pClientCallbacks));
+        Destroy(pClient.Destroy);
+        pListener.Stop();
+
+        CbmBookmarksClient pNowhere = new CbmBookmarksClient(null, nPort, NewCallbacks(), null);
+        pNowhere.Start();
+        Assert.False(pNowhere.SendMessage("nowhere"));
+        Destroy(pNowhere.Destroy);
     }
 }
 

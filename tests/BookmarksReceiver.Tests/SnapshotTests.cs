@@ -24,6 +24,8 @@ public class SnapshotTests
             Assert.Equal(frameTime, pSnapshot.SnapshotTime);
             pSnapshot.DestroyBookmarkSnapshot();
             Assert.Null(pSnapshot.ImageBytes);
+            Assert.True(pSnapshot.SnapshotDevice == null);
+            pSnapshot.Dispose();
 
             BookmarkSnapshot pFromArray = BookmarkSnapshot.CreateBookmarkSnapshot(aImage, (s_QS_DeviceInfo*)pDevice);
             Assert.Same(aImage, pFromArray.ImageBytes);

@@ -130,27 +130,41 @@ public class BookmarkCondition
         {
             case e_BookmarkOperator.eEqual:
                 {
-                    return (String.Format("{0} = '{1}'", this.sFieldName, this.sValue));
+                    return (String.Format("{0} = {1}", this.sFieldName, ToXPathLiteral(this.sValue)));
                 }
             case e_BookmarkOperator.eNotEqual:
                 {
-                    return (String.Format("{0} != '{1}'", this.sFieldName, this.sValue));
+                    return (String.Format("{0} != {1}", this.sFieldName, ToXPathLiteral(this.sValue)));
+                }
+            case e_BookmarkOperator.eContains:
+                {
+                    return (String.Format("contains({0}, {1})", this.sFieldName, ToXPathLiteral(this.sValue)));
                 }
             case e_BookmarkOperator.eBigger:
                 {
-                    return (String.Format("{0} > {1}", this.sFieldName, this.sValue));
+                    return (String.Format("{0} > {1}", this.sFieldName, ToXPathLiteral(this.sValue)));
                 }
             case e_BookmarkOperator.eSmaller:
                 {
-                    return (String.Format("{0} < {1}", this.sFieldName, this.sValue));
+                    return (String.Format("{0} < {1}", this.sFieldName, ToXPathLiteral(this.sValue)));
                 }
             case e_BookmarkOperator.eInRange:
                 {
                     if (String.IsNullOrEmpty(this.sSecondValue))
                         return ("");
-                    return (String.Format("({0} > {1} and {0} < {2})", this.sFieldName, this.sValue, this.sSecondValue));
+                    return (String.Format("({0} > {1} and {0} < {2})", this.sFieldName, ToXPathLiteral(this.sValue), ToXPathLiteral(this.sSecondValue)));
                 }                                                                
         }
         return ("");
+    }
+
+    // the value as an XPath string literal, so that no quote in it ends it; a number compares as a number
+    private static string ToXPathLiteral(string sValue)
+    {
+        if (!sValue.Contains("'"))
+            return ("'" + sValue + "'");
+        if (!sValue.Contains("\""))
+            return ("\"" + sValue + "\"");
+        return ("concat('" + sValue.Replace("'", "', \"'\", '") + "')");
     }
 }

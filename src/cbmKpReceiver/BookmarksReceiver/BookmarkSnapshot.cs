@@ -114,6 +114,7 @@ public class BookmarkSnapshot : IDisposable
         if (m_pDeviceInfo != null)
         {
             Module1.QSSYS_FreeBasic(m_pDeviceInfo);
+            m_pDeviceInfo = null;
         }
 
         m_aImageBytes = null;

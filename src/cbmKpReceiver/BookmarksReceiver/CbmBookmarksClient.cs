@@ -96,6 +96,7 @@ public partial class CbmBookmarksClient : IDisposable
     #region private functions
     private void FreeDynamicMemory()
     {
+        Destroy();
     }
 
     private bool CreateTcpClient()
@@ -104,8 +105,9 @@ public partial class CbmBookmarksClient : IDisposable
         {
             this.m_TcpClient = new TcpClient(this.m_sServerIp, this.m_nPortNumber);
         }
-        catch (SocketException)
+        catch (Exception ex) when (ex is SocketException || ex is ArgumentNullException)
         {
+            // no server there, or no server address
             this.m_TcpClient = null;
             return (false);
         }
@@ -124,10 +126,19 @@ public partial class CbmBookmarksClient : IDisposable
             return;
         }
         pReader = new BinaryReader(this.m_TcpClient.GetStream(), Encoding.UTF8);
-        do
+        try
         {
-            IBookmarksInterface.OnMessageReceived(this.m_pCallbacksInterface, pReader.ReadString());
-        } while (this.m_TcpClient.Client.Available > 0);
+            do
+            {
+                IBookmarksInterface.OnMessageReceived(this.m_pCallbacksInterface, pReader.ReadString());
+            } while (this.m_TcpClient.Client.Available > 0);
+        }
+        catch (IOException)
+        {
+            // the server dropped in the middle of a message, connect again
+            this.m_TcpClient.Close();
+            this.m_TcpClient = null;
+        }
     }
 
     private unsafe void SocketThread()

@@ -94,6 +94,7 @@ public class CbmBookmarksServer : IDisposable
     #region private functions
     private void FreeDynamicMemory()
     {
+        Destroy();
     }
 
     private unsafe void ListeningThread()
@@ -128,10 +129,19 @@ public class CbmBookmarksServer : IDisposable
                 else
                 {
                     pReader = new BinaryReader(new NetworkStream(pSocket), Encoding.UTF8);
-                    do
+                    try
                     {
-                        MessagesList.Add(pReader.ReadString());
-                    } while (pSocket.Available > 0);
+                        do
+                        {
+                            MessagesList.Add(pReader.ReadString());
+                        } while (pSocket.Available > 0);
+                    }
+                    catch (IOException)
+                    {
+                        // the client dropped in the middle of a message
+                        this.m_SocketsList.Remove(pSocket);
+                        pSocket.Close();
+                    }
                 }
             }
             this.m_pSyncEvent.Set();
