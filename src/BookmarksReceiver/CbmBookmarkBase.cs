@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 // (Module1 reaches their members by offset).
 
 // the base of a driver that the host loads: its message queue, status and events
-//   +4 bp (the message queue), +40 the host's callback, +44 the host's callback context,
+//   +4 MessageQueue, +40 the host's callback, +44 the host's callback context,
 //   +560 the driver's handle, +564 Status,
 //   +772 event: messages waiting, +776 number of signals, +780 event: lock of the signals
 [StructLayout(LayoutKind.Sequential, Size = 784)]
@@ -28,7 +28,7 @@ internal struct CbmBookmarkBase
 // the bookmarks receiver: a CbmBookmarkBase with
 //   +784 e_QS_SiteType, +788 s_QS_SiteID, +796 IP (16 bytes) of the bookmark database site,
 //   +812 BookmarkReaction, +816 time to display a bookmark,
-//   +852 IBookmarksInterface, +856 bq (server), +860 br (client),
+//   +852 IBookmarksInterface, +856 ServerHandle, +860 ClientHandle,
 //   +864 handle of the alarm and macro conditions, +868 name of the bookmark database site (256)
 [StructLayout(LayoutKind.Sequential, Size = 1124)]
 internal struct CbmBookmarksReceiver
@@ -64,18 +64,18 @@ internal struct CbmEventBookmark
 
 // the message queue: +4 list of CbmBookmarkBase.Message*, +32 event: lock of the list
 [StructLayout(LayoutKind.Sequential, Size = 36)]
-internal struct bp
+internal struct MessageQueue
 {
 }
 
 // gcroot<CbmBookmarksServer>
 [StructLayout(LayoutKind.Sequential, Size = 4)]
-internal struct bq
+internal struct ServerHandle
 {
 }
 
 // gcroot<CbmBookmarksClient>
 [StructLayout(LayoutKind.Sequential, Size = 4)]
-internal struct br
+internal struct ClientHandle
 {
 }

@@ -1733,10 +1733,10 @@ internal static unsafe void InitializeDriverInformation(CbmBookmarksReceiver* @t
 [return: MarshalAs(UnmanagedType.U1)]
 internal static unsafe bool DestroyServerHandle(CbmBookmarksReceiver* @this)
 {
-	if (GetServerHandleTarget((bq*)((nint)@this + 856)) != null)
+	if (GetServerHandleTarget((ServerHandle*)((nint)@this + 856)) != null)
 	{
-		GetServerHandleInstance((bq*)((nint)@this + 856)).Destroy();
-		SetServerHandleTarget((bq*)((nint)@this + 856), null);
+		GetServerHandleInstance((ServerHandle*)((nint)@this + 856)).Destroy();
+		SetServerHandleTarget((ServerHandle*)((nint)@this + 856), null);
 	}
 	return true;
 }
@@ -1744,15 +1744,15 @@ internal static unsafe bool DestroyServerHandle(CbmBookmarksReceiver* @this)
 [return: MarshalAs(UnmanagedType.U1)]
 internal static unsafe bool DestroyClientHandle(CbmBookmarksReceiver* @this)
 {
-	if (GetClientHandleTarget((br*)((nint)@this + 860)) != null)
+	if (GetClientHandleTarget((ClientHandle*)((nint)@this + 860)) != null)
 	{
-		GetClientHandleInstance((br*)((nint)@this + 860)).Destroy();
-		SetClientHandleTarget((br*)((nint)@this + 860), null);
+		GetClientHandleInstance((ClientHandle*)((nint)@this + 860)).Destroy();
+		SetClientHandleTarget((ClientHandle*)((nint)@this + 860), null);
 	}
 	return true;
 }
 
-internal static unsafe bq* AllocateServerHandle(bq* @this, CbmBookmarksServer value)
+internal static unsafe ServerHandle* AllocateServerHandle(ServerHandle* @this, CbmBookmarksServer value)
 {
 	IntPtr hHandle = GCHandle.ToIntPtr(GCHandle.Alloc(value));
 	*((void**)@this) = hHandle.ToPointer();
@@ -1760,7 +1760,7 @@ internal static unsafe bq* AllocateServerHandle(bq* @this, CbmBookmarksServer va
 }
 
 [DebuggerStepThrough]
-internal static unsafe void FreeServerHandle(bq* @this)
+internal static unsafe void FreeServerHandle(ServerHandle* @this)
 {
 	GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*((void**)@this)));
 	handle.Free();
@@ -1768,26 +1768,26 @@ internal static unsafe void FreeServerHandle(bq* @this)
 }
 
 [DebuggerStepThrough]
-internal static unsafe bq* SetServerHandleTarget(bq* @this, CbmBookmarksServer value)
+internal static unsafe ServerHandle* SetServerHandleTarget(ServerHandle* @this, CbmBookmarksServer value)
 {
 	GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*((void**)@this)));
 	handle.Target = value;
 	return @this;
 }
 
-internal static unsafe CbmBookmarksServer GetServerHandleTarget(bq* @this)
+internal static unsafe CbmBookmarksServer GetServerHandleTarget(ServerHandle* @this)
 {
 	GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*((void**)@this)));
 	return (CbmBookmarksServer)handle.Target;
 }
 
-internal static unsafe CbmBookmarksServer GetServerHandleInstance(bq* @this)
+internal static unsafe CbmBookmarksServer GetServerHandleInstance(ServerHandle* @this)
 {
 	GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*((void**)@this)));
 	return (CbmBookmarksServer)handle.Target;
 }
 
-internal static unsafe br* AllocateClientHandle(br* @this, CbmBookmarksClient value)
+internal static unsafe ClientHandle* AllocateClientHandle(ClientHandle* @this, CbmBookmarksClient value)
 {
 	IntPtr hHandle = GCHandle.ToIntPtr(GCHandle.Alloc(value));
 	*((void**)@this) = hHandle.ToPointer();
@@ -1795,7 +1795,7 @@ internal static unsafe br* AllocateClientHandle(br* @this, CbmBookmarksClient va
 }
 
 [DebuggerStepThrough]
-internal static unsafe void FreeClientHandle(br* @this)
+internal static unsafe void FreeClientHandle(ClientHandle* @this)
 {
 	GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*((void**)@this)));
 	handle.Free();
@@ -1803,20 +1803,20 @@ internal static unsafe void FreeClientHandle(br* @this)
 }
 
 [DebuggerStepThrough]
-internal static unsafe br* SetClientHandleTarget(br* @this, CbmBookmarksClient value)
+internal static unsafe ClientHandle* SetClientHandleTarget(ClientHandle* @this, CbmBookmarksClient value)
 {
 	GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*((void**)@this)));
 	handle.Target = value;
 	return @this;
 }
 
-internal static unsafe CbmBookmarksClient GetClientHandleTarget(br* @this)
+internal static unsafe CbmBookmarksClient GetClientHandleTarget(ClientHandle* @this)
 {
 	GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*((void**)@this)));
 	return (CbmBookmarksClient)handle.Target;
 }
 
-internal static unsafe CbmBookmarksClient GetClientHandleInstance(br* @this)
+internal static unsafe CbmBookmarksClient GetClientHandleInstance(ClientHandle* @this)
 {
 	GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*((void**)@this)));
 	return (CbmBookmarksClient)handle.Target;
@@ -1901,15 +1901,15 @@ internal static unsafe void DispatchBookmarkMessage(CbmBookmarkBase* @this, uint
 	if ((pBookmark != null) && (pMessage != null))
 	{
 		SetMessageResult(pMessage, e_QSR_RESULT.QSR_RESULT_OK);
-		yd(pBookmark, pMessage);
+		ProcessBookmarkMessage(pBookmark, pMessage);
 	}
 }
 
 internal static unsafe void ResetBookmarkState(CbmBookmarkBase* @this)
 {
-	yp(@this);
-	yq(@this);
-	yr(@this);
+	ReleaseQueuedMessages(@this);
+	ClearBookmarkQueue(@this);
+	ResetSignalCount(@this);
 }
 
 internal static unsafe void CompleteBookmarkInitialize(CbmBookmarkBase* @this, e_QSR_RESULT eResult, uint nContextID)
@@ -1922,24 +1922,24 @@ internal static unsafe void CompleteBookmarkInitialize(CbmBookmarkBase* @this, e
 	{
 		*((int*)((nint)@this + 564)) = (int)CbmBookmarkBase.Status.STATUS_READY;
 	}
-	xz(@this, (uint)CbmBookmarkBase.MessageID.ME_MsgInitialize, eResult, nContextID, 0u, default(e_QS_DeviceType), 0u, (void*)((nint)@this + 560));
+	NotifyHost(@this, (uint)CbmBookmarkBase.MessageID.ME_MsgInitialize, eResult, nContextID, 0u, default(e_QS_DeviceType), 0u, (void*)((nint)@this + 560));
 }
 
 internal static unsafe void CompleteBookmarkTerminate(CbmBookmarkBase* @this, e_QSR_RESULT eResult, uint nContextID)
 {
 	ResetBookmarkState(@this);
-	xz(@this, (uint)CbmBookmarkBase.MessageID.ME_MsgTerminate, eResult, nContextID, 0u, default(e_QS_DeviceType), 0u, null);
+	NotifyHost(@this, (uint)CbmBookmarkBase.MessageID.ME_MsgTerminate, eResult, nContextID, 0u, default(e_QS_DeviceType), 0u, null);
 	*((int*)((nint)@this + 564)) = (int)CbmBookmarkBase.Status.STATUS_UNINITIALIZED;
 }
 
 internal static unsafe void CompleteBookmarkPing(CbmBookmarkBase* @this, e_QSR_RESULT eResult, uint nContextID, uint nDSPnumber)
 {
-	xz(@this, (uint)CbmBookmarkBase.MessageID.ME_MsgPing, eResult, nContextID, nDSPnumber, default(e_QS_DeviceType), 0u, null);
+	NotifyHost(@this, (uint)CbmBookmarkBase.MessageID.ME_MsgPing, eResult, nContextID, nDSPnumber, default(e_QS_DeviceType), 0u, null);
 }
 
 internal static unsafe void RaiseBookmarkEvent(CbmBookmarkBase* @this, uint nEventID, uint nDeviceID, e_QS_DeviceType eDeviceType, void* pMoreInfo, uint nDSPnumber)
 {
-	xz(@this, nEventID, e_QSR_RESULT.QSR_RESULT_OK, 0u, nDSPnumber, eDeviceType, nDeviceID, pMoreInfo);
+	NotifyHost(@this, nEventID, e_QSR_RESULT.QSR_RESULT_OK, 0u, nDSPnumber, eDeviceType, nDeviceID, pMoreInfo);
 }
 
 internal static unsafe void SignalBookmarkEvents(CbmBookmarkBase* @this)
@@ -1957,7 +1957,7 @@ internal static unsafe void ReleaseDebugStream(CbmBookmarkBase* @this, s_DebugSt
 	TerminateDebugStream(ppDebugStream);
 }
 
-internal static unsafe CbmBookmarkBase.Message* DequeueMessage(bp* @this)
+internal static unsafe CbmBookmarkBase.Message* DequeueMessage(MessageQueue* @this)
 {
 	CbmBookmarkBase.Message* __retval = null;
 	if (WaitForSingleObject(*((void**)((nint)@this + 32)), 10000u) != 0u)
@@ -1980,7 +1980,7 @@ internal static unsafe CbmBookmarkBase.Message* DequeueMessage(bp* @this)
 }
 
 [return: MarshalAs(UnmanagedType.U1)]
-internal static unsafe bool EnqueueMessage(bp* @this, CbmBookmarkBase.Message* pMessage)
+internal static unsafe bool EnqueueMessage(MessageQueue* @this, CbmBookmarkBase.Message* pMessage)
 {
 	var __retval = default(bool);
 	if (WaitForSingleObject(*((void**)((nint)@this + 32)), 10000u) != 0u)
@@ -1989,7 +1989,7 @@ internal static unsafe bool EnqueueMessage(bp* @this, CbmBookmarkBase.Message* p
 	}
 	else
 	{
-		aaf(@this, pMessage);
+		InsertMessageByPriority(@this, pMessage);
 		SetEvent(*((void**)((nint)@this + 32)));
 		__retval = true;
 	}
@@ -1997,7 +1997,7 @@ internal static unsafe bool EnqueueMessage(bp* @this, CbmBookmarkBase.Message* p
 }
 
 [return: MarshalAs(UnmanagedType.U1)]
-internal static unsafe bool ClearMessageQueue(bp* @this)
+internal static unsafe bool ClearMessageQueue(MessageQueue* @this)
 {
 	var __retval = default(bool);
 	if (WaitForSingleObject(*((void**)((nint)@this + 32)), 10000u) != 0u)
@@ -2573,7 +2573,7 @@ internal static unsafe void HandleInitializeMessage(CbmMsgInitialize* @this)
 
 internal static unsafe void ReleaseTerminateMessage(CbmMsgTerminate* @this)
 {
-	adp((CbmBookmarkBase.Message*)@this);
+	DeleteMessage((CbmBookmarkBase.Message*)@this);
 }
 
 internal static unsafe void HandleTerminateMessage(CbmMsgTerminate* @this)
@@ -2586,7 +2586,7 @@ internal static unsafe void HandleTerminateMessage(CbmMsgTerminate* @this)
 
 internal static unsafe void ReleasePingMessage(CbmMsgPing* @this)
 {
-	adp((CbmBookmarkBase.Message*)@this);
+	DeleteMessage((CbmBookmarkBase.Message*)@this);
 }
 
 internal static unsafe void HandlePingMessage(CbmMsgPing* @this)
@@ -2599,7 +2599,7 @@ internal static unsafe void HandlePingMessage(CbmMsgPing* @this)
 
 internal static unsafe void ReleaseSiteDownMessage(CbmEventSiteDown* @this)
 {
-	adp((CbmBookmarkBase.Message*)@this);
+	DeleteMessage((CbmBookmarkBase.Message*)@this);
 }
 
 internal static unsafe void ProcessSiteDownEvent(CbmEventSiteDown* @this)
@@ -2615,14 +2615,14 @@ internal static unsafe int CopyNameToBuffer(a.cf* _Dest, sbyte* _Source)
 internal static unsafe e_QSR_RESULT BM_Terminate(s_QSR_InternalDll* hBM, uint nContextID)
 {
 	CbmBookmarkBase* pDll = (CbmBookmarkBase*)hBM;
-	e_QSR_RESULT __retval = (pDll != null) ? xn(pDll, nContextID) : e_QSR_RESULT.QSR_RESULT_ERR_INVALID_CALL;
+	e_QSR_RESULT __retval = (pDll != null) ? TerminateReceiver(pDll, nContextID) : e_QSR_RESULT.QSR_RESULT_ERR_INVALID_CALL;
 	return __retval;
 }
 
 internal static unsafe e_QSR_RESULT BM_UpdateListOfSites(s_QSR_InternalDll* hBM, s_SiteEx* paSites, int nSites)
 {
 	CbmBookmarkBase* pDll = (CbmBookmarkBase*)hBM;
-	e_QSR_RESULT __retval = (pDll != null) ? xo(pDll, paSites, nSites) : e_QSR_RESULT.QSR_RESULT_ERR_INVALID_CALL;
+	e_QSR_RESULT __retval = (pDll != null) ? UpdateReceiverListOfSites(pDll, paSites, nSites) : e_QSR_RESULT.QSR_RESULT_ERR_INVALID_CALL;
 	return __retval;
 }
 
@@ -2689,8 +2689,8 @@ internal static unsafe e_QSR_RESULT BM_Initialize(sbyte* szBookmarkSettings, voi
 		pServer = new CbmBookmarksServer(BookmarksPortNumber, (IBookmarksInterface*)((nint)pReceiver + 852), null);
 	else
 		pClient = new CbmBookmarksClient((byte*)((nint)pReceiver + 796), BookmarksPortNumber, (IBookmarksInterface*)((nint)pReceiver + 852), null);
-	AllocateServerHandle((bq*)((nint)pReceiver + 856), pServer);
-	AllocateClientHandle((br*)((nint)pReceiver + 860), pClient);
+	AllocateServerHandle((ServerHandle*)((nint)pReceiver + 856), pServer);
+	AllocateClientHandle((ClientHandle*)((nint)pReceiver + 860), pClient);
 	if (pServer != null)
 		pServer.Start();
 	else
@@ -2713,7 +2713,7 @@ internal static unsafe void OnBookmarkReceived(IBookmarksInterface* @this, strin
 {
 	CbmBookmarksReceiver* pReceiver = (CbmBookmarksReceiver*)((nint)@this - 852);
 	GCHandle hConditions = GCHandle.FromIntPtr(new IntPtr(*((void**)((nint)pReceiver + 864))));
-	CbmBookmarksServer pServer = GetServerHandleTarget((bq*)((nint)pReceiver + 856));
+	CbmBookmarksServer pServer = GetServerHandleTarget((ServerHandle*)((nint)pReceiver + 856));
 	if (pServer != null)
 		pServer.SendMessage(sBookmarkXml);
 	byte[] aBookmark = System.Text.Encoding.UTF8.GetBytes(AddMatchedAlarmAndMacroConditions((BookmarkAlarmAndMacroCondition[])hConditions.Target, sBookmarkXml) + "\0");
@@ -2748,9 +2748,9 @@ internal static unsafe e_QSR_RESULT PostBookmarkMessage(CbmBookmarkBase* @this, 
 	// the host's messages go before the driver's events
 	*((int*)((nint)pMessage + 28)) = (int)((eMessageID < CbmBookmarkBase.MessageID.ME_EventSiteDown) ? CbmBookmarkBase.Message.e_MessagePriority.ePriorityHigh : CbmBookmarkBase.Message.e_MessagePriority.ePriorityNormal);
 	CopyMemory((void*)GetMessagePayload(pMessage), pPayload, nPayloadSize);
-	if (!EnqueueMessage((bp*)((nint)@this + 4), pMessage))
+	if (!EnqueueMessage((MessageQueue*)((nint)@this + 4), pMessage))
 	{
-		adp(pMessage);
+		DeleteMessage(pMessage);
 		return e_QSR_RESULT.QSR_RESULT_ERR_INVALID_CALL;
 	}
 	SignalBookmarkEvents(@this);
@@ -2766,14 +2766,14 @@ internal static unsafe void RunMessageQueue(object pReceiver)
 	while (!bTerminated)
 	{
 		WaitForSingleObject(*((void**)((nint)pThis + 772)), uint.MaxValue);
-		while (!bTerminated && ((pMessage = DequeueMessage((bp*)((nint)pThis + 4))) != null))
+		while (!bTerminated && ((pMessage = DequeueMessage((MessageQueue*)((nint)pThis + 4))) != null))
 		{
 			bTerminated = *((int*)((nint)pMessage + 4)) == (int)CbmBookmarkBase.MessageID.ME_MsgTerminate;
 			DispatchBookmarkMessage(pThis, (uint)pMessage, *((CbmBookmarkBase**)((nint)pMessage + 8)));
 		}
 	}
-	FreeServerHandle((bq*)((nint)pThis + 856));
-	FreeClientHandle((br*)((nint)pThis + 860));
+	FreeServerHandle((ServerHandle*)((nint)pThis + 856));
+	FreeClientHandle((ClientHandle*)((nint)pThis + 860));
 	GCHandle.FromIntPtr(new IntPtr(*((void**)((nint)pThis + 864)))).Free();
 	ClearMessageTree((std.bs*)((nint)pThis + 8));
 	DestroyTreeHead((std.bt*)((nint)pThis + 8));
@@ -2784,18 +2784,18 @@ internal static unsafe void RunMessageQueue(object pReceiver)
 }
 
 // calls back the host
-internal static unsafe void xz(CbmBookmarkBase* @this, uint nMessageID, e_QSR_RESULT eResult, uint nContextID, uint nDSPnumber, e_QS_DeviceType eDeviceType, uint nDeviceID, void* pMoreInfo)
+internal static unsafe void NotifyHost(CbmBookmarkBase* @this, uint nMessageID, e_QSR_RESULT eResult, uint nContextID, uint nDSPnumber, e_QS_DeviceType eDeviceType, uint nDeviceID, void* pMoreInfo)
 {
 	((delegate* unmanaged[Cdecl]<void*, uint, e_QSR_RESULT, uint, uint, e_QS_DeviceType, uint, void*, void>)(*((void**)((nint)@this + 40))))(*((void**)((nint)@this + 44)), nMessageID, eResult, nContextID, nDSPnumber, eDeviceType, nDeviceID, pMoreInfo);
 }
 
-internal static unsafe void yd(CbmBookmarkBase* pBookmark, CbmBookmarkBase.Message* pMessage)
+internal static unsafe void ProcessBookmarkMessage(CbmBookmarkBase* pBookmark, CbmBookmarkBase.Message* pMessage)
 {
 	switch ((CbmBookmarkBase.MessageID)(*((int*)((nint)pMessage + 4))))
 	{
 	case CbmBookmarkBase.MessageID.ME_MsgInitialize:
 		HandleInitializeMessage((CbmMsgInitialize*)pMessage);
-		adp(pMessage);
+		DeleteMessage(pMessage);
 		break;
 	case CbmBookmarkBase.MessageID.ME_MsgTerminate:
 		HandleTerminateMessage((CbmMsgTerminate*)pMessage);
@@ -2814,28 +2814,28 @@ internal static unsafe void yd(CbmBookmarkBase* pBookmark, CbmBookmarkBase.Messa
 	case CbmBookmarkBase.MessageID.ME_EventBookmark:
 		HandleBookmarkEvent((CbmEventBookmark*)pMessage);
 		RaiseBookmarkEvent(pBookmark, (uint)CbmBookmarkBase.MessageID.ME_EventBookmark, 0u, default(e_QS_DeviceType), (void*)GetMessagePayload(pMessage), 0u);
-		adp(pMessage);
+		DeleteMessage(pMessage);
 		break;
 	}
 }
 
 // release the messages left in the queue
-internal static unsafe void yp(CbmBookmarkBase* @this)
+internal static unsafe void ReleaseQueuedMessages(CbmBookmarkBase* @this)
 {
 	CbmBookmarkBase.Message* pMessage = null;
-	while ((pMessage = DequeueMessage((bp*)((nint)@this + 4))) != null)
+	while ((pMessage = DequeueMessage((MessageQueue*)((nint)@this + 4))) != null)
 	{
-		adp(pMessage);
+		DeleteMessage(pMessage);
 	}
 }
 
-internal static unsafe void yq(CbmBookmarkBase* @this)
+internal static unsafe void ClearBookmarkQueue(CbmBookmarkBase* @this)
 {
-	ClearMessageQueue((bp*)((nint)@this + 4));
+	ClearMessageQueue((MessageQueue*)((nint)@this + 4));
 }
 
 // reset the number of signals
-internal static unsafe void yr(CbmBookmarkBase* @this)
+internal static unsafe void ResetSignalCount(CbmBookmarkBase* @this)
 {
 	if (WaitForSingleObject(*((void**)((nint)@this + 780)), 10000u) == 0u)
 	{
@@ -2844,7 +2844,7 @@ internal static unsafe void yr(CbmBookmarkBase* @this)
 	}
 }
 
-internal static unsafe e_QSR_RESULT xn(CbmBookmarkBase* @this, uint nContextID)
+internal static unsafe e_QSR_RESULT TerminateReceiver(CbmBookmarkBase* @this, uint nContextID)
 {
 	DestroyServerHandle((CbmBookmarksReceiver*)@this);
 	DestroyClientHandle((CbmBookmarksReceiver*)@this);
@@ -2852,7 +2852,7 @@ internal static unsafe e_QSR_RESULT xn(CbmBookmarkBase* @this, uint nContextID)
 }
 
 // the host's list of sites: an event when the bookmark database site is not in it
-internal static unsafe e_QSR_RESULT xo(CbmBookmarkBase* @this, s_SiteEx* paSites, int nSites)
+internal static unsafe e_QSR_RESULT UpdateReceiverListOfSites(CbmBookmarkBase* @this, s_SiteEx* paSites, int nSites)
 {
 	s_QS_SiteID* pSiteID = (s_QS_SiteID*)((nint)@this + 788);
 	for (int i = 0; i < nSites; i++)
@@ -2864,7 +2864,7 @@ internal static unsafe e_QSR_RESULT xo(CbmBookmarkBase* @this, s_SiteEx* paSites
 }
 
 // insert a message before the first message of a lower priority
-internal static unsafe void aaf(bp* @this, CbmBookmarkBase.Message* pMessage)
+internal static unsafe void InsertMessageByPriority(MessageQueue* @this, CbmBookmarkBase.Message* pMessage)
 {
 	std.bs* pList = (std.bs*)((nint)@this + 4);
 	std.bv._Node* pHead = *((std.bv._Node**)((nint)pList + 20));
@@ -2883,7 +2883,7 @@ internal static unsafe void aaf(bp* @this, CbmBookmarkBase.Message* pMessage)
 	*((int*)((nint)pList + 24)) = *((int*)((nint)pList + 24)) + 1;
 }
 
-internal static unsafe void adp(CbmBookmarkBase.Message* @this)
+internal static unsafe void DeleteMessage(CbmBookmarkBase.Message* @this)
 {
 	delete((void*)@this);
 }
