@@ -4,15 +4,15 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace a
+namespace CppImplementationDetails
 {
-    [StructLayout(LayoutKind.Sequential, Size = 4)] public struct ab { }     // a module lock
-    [StructLayout(LayoutKind.Sequential, Size = 256)] public struct cf { }   // a char[256] name buffer
+    [StructLayout(LayoutKind.Sequential, Size = 4)] public struct ModuleLock { }
+    [StructLayout(LayoutKind.Sequential, Size = 256)] public struct NameBuffer { }   // a char[256]
 }
 
-namespace b
+namespace CrtImplementationDetails
 {
-    [StructLayout(LayoutKind.Sequential, Size = 4)] public struct LanguageSupport { }   // +0 the error-message handle (ak)
+    [StructLayout(LayoutKind.Sequential, Size = 4)] public struct LanguageSupport { }   // +0 the error-message handle
 
     public class Progress
     {
@@ -24,9 +24,9 @@ namespace b
     }
 }
 
-// a handle to a managed object, kept in native memory
+// a handle to the module's error message (a managed string), kept in native memory
 [StructLayout(LayoutKind.Sequential)]
-public unsafe struct ak
+public unsafe struct ErrorMessageHandle
 {
     private void* m_hHandle;
 }
@@ -35,46 +35,46 @@ public enum __enative_startup_state { __uninitialized, __initializing, __initial
 
 internal partial class Module1
 {
-    internal static int gh;                                 // users of the module
-    internal static unsafe delegate*<void>* gs;             // the module's exit list: begin (encoded)
-    internal static unsafe delegate*<void>* gt;             // the module's exit list: end (encoded)
-    internal static uint gr;                                // the module's exit list: capacity
-    internal static bool ge;                                // the native part is started
-    internal static bool gg;                                // the process start-up is done
-    internal static bool gk;                                // this module started the C runtime
+    internal static int ModuleUserCount;                            // users of the module
+    internal static unsafe delegate*<void>* __onexitbegin_m;        // the module's exit list: begin (encoded)
+    internal static unsafe delegate*<void>* __onexitend_m;          // the module's exit list: end (encoded)
+    internal static uint __exit_list_size_m;                        // the module's exit list: capacity
+    internal static bool NativeStarted;                             // the native part is started
+    internal static bool ProcessStartupDone;                        // the process start-up is done
+    internal static bool StartedCRuntime;                           // this module started the C runtime
     internal static uint __native_dllmain_reason = uint.MaxValue;
     internal static uint __native_vcclrit_reason = uint.MaxValue;
     internal static __enative_startup_state __native_startup_state;
-    private static object gv;                               // the module's native-handle holder
+    private static object NativeHandleHolder;                       // the module's native-handle holder
 
     // the module has a native part to start
-    internal static bool ug()
+    internal static bool HasNativePart()
     {
         return true;
     }
 
     // the module has a process start-up to run
-    internal static bool uh()
+    internal static bool HasProcessStartup()
     {
         return true;
     }
 
     // start in the default application domain
-    internal static void uj()
+    internal static void InitializeDefaultAppDomain()
     {
         ModuleReady = true;
     }
 
     // the module's start-up steps, each under its own error message
-    internal static unsafe void ux(b.LanguageSupport* @this)
+    internal static unsafe void RunModuleStartup(CrtImplementationDetails.LanguageSupport* @this)
     {
         ReportDefaultAppDomainLoadFailure(@this);
         if (IsNativeStartupPending())
         {
             __native_startup_state = __enative_startup_state.__initialized;
-            ge = true;
-            gg = true;
-            gk = true;
+            NativeStarted = true;
+            ProcessStartupDone = true;
+            StartedCRuntime = true;
         }
         _initatexit_m();
         _initatexit_app_domain();
@@ -83,24 +83,24 @@ internal partial class Module1
     }
 
     // the last user left: run the module's exit
-    internal static unsafe void va()
+    internal static unsafe void RunModuleExit()
     {
         RunNativeExitCallback(null);
     }
 
-    internal static void vm(object holder)
+    internal static void SetNativeHandleHolder(object holder)
     {
-        gv = holder;
+        NativeHandleHolder = holder;
     }
 
-    internal static object vn()
+    internal static object GetNativeHandleHolder()
     {
-        return gv;
+        return NativeHandleHolder;
     }
 
-    internal static void vo()
+    internal static void ClearNativeHandleHolder()
     {
-        gv = null;
+        NativeHandleHolder = null;
     }
 
     internal static unsafe void _app_exit_callback()
@@ -110,7 +110,7 @@ internal partial class Module1
 
     internal static unsafe void _exit_callback()
     {
-        RunExitList(ref gs, ref gt);
+        RunExitList(ref __onexitbegin_m, ref __onexitend_m);
     }
 
     // call the registered exit functions, last first, and free the list

@@ -18,17 +18,17 @@ internal partial class Module1
   [FixedAddressValueType]
   internal static int ExitHandledFlag;
   [FixedAddressValueType]
-  internal static b.Progress.State ProgressStateSetup;
+  internal static CrtImplementationDetails.Progress.State ProgressStateSetup;
   [FixedAddressValueType]
   internal static bool ModuleReady;
   [FixedAddressValueType]
-  internal static b.Progress.State ProgressStateLoad;
+  internal static CrtImplementationDetails.Progress.State ProgressStateLoad;
   [FixedAddressValueType]
   internal static int ExitRegistered;
   [FixedAddressValueType]
-  internal static b.Progress.State ProgressStateWork;
+  internal static CrtImplementationDetails.Progress.State ProgressStateWork;
   [FixedAddressValueType]
-  internal static b.Progress.State ProgressStateFinish;
+  internal static CrtImplementationDetails.Progress.State ProgressStateFinish;
   [FixedAddressValueType]
   internal static uint __exit_list_size_app_domain;
   [FixedAddressValueType]
@@ -40,9 +40,9 @@ internal partial class Module1
   [FixedAddressValueType]
   internal static int ExitDepth;
   [FixedAddressValueType]
-  internal static a.ab ModuleLockPrimary;
+  internal static CppImplementationDetails.ModuleLock ModuleLockPrimary;
   [FixedAddressValueType]
-  internal static a.ab ModuleLockSecondary;
+  internal static CppImplementationDetails.ModuleLock ModuleLockSecondary;
   #endregion
 
   #region Functions
@@ -1452,7 +1452,7 @@ internal static unsafe int NativeExitCallback(void* cookie)
 [return: MarshalAs(UnmanagedType.U1)]
 internal static bool IsNativeStartupPending()
 {
-	return (ug() && !ge) || (uh() && !gg && (__native_startup_state == __enative_startup_state.__uninitialized));
+	return (HasNativePart() && !NativeStarted) || (HasProcessStartup() && !ProcessStartupDone && (__native_startup_state == __enative_startup_state.__uninitialized));
 }
 
 internal static void ResetWorkingCount()
@@ -1472,34 +1472,34 @@ internal static void ResetModuleReady()
 
 internal static void ResetProgressStateWork()
 {
-	ProgressStateWork = default(b.Progress.State);
+	ProgressStateWork = default(CrtImplementationDetails.Progress.State);
 }
 
 internal static void ResetProgressStateLoad()
 {
-	ProgressStateLoad = default(b.Progress.State);
+	ProgressStateLoad = default(CrtImplementationDetails.Progress.State);
 }
 
 internal static void ResetProgressStateFinish()
 {
-	ProgressStateFinish = default(b.Progress.State);
+	ProgressStateFinish = default(CrtImplementationDetails.Progress.State);
 }
 
 internal static void ResetProgressStateSetup()
 {
-	ProgressStateSetup = default(b.Progress.State);
+	ProgressStateSetup = default(CrtImplementationDetails.Progress.State);
 }
 
-internal static unsafe void ReportDefaultAppDomainLoadFailure(b.LanguageSupport* @this)
+internal static unsafe void ReportDefaultAppDomainLoadFailure(CrtImplementationDetails.LanguageSupport* @this)
 {
-	SetGcHandleTarget((ak*)@this, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
-	uj();
+	SetGcHandleTarget((ErrorMessageHandle*)@this, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+	InitializeDefaultAppDomain();
 }
 
 [DebuggerStepThrough]
-internal static unsafe void RegisterUnloadEventsOrFail(b.LanguageSupport* @this)
+internal static unsafe void RegisterUnloadEventsOrFail(CrtImplementationDetails.LanguageSupport* @this)
 {
-	SetGcHandleTarget((ak*)@this, "The C++ module failed to load during registration for the unload events.\n");
+	SetGcHandleTarget((ErrorMessageHandle*)@this, "The C++ module failed to load during registration for the unload events.\n");
 	RegisterUnloadHandler(new System.EventHandler(OnAppDomainUnload));
 }
 
@@ -1511,14 +1511,14 @@ internal static void RunAppExitCallback()
 internal static unsafe int RunNativeExitCallback(void* cookie)
 {
 	_exit_callback();
-	ge = false;
-	if (gk)
+	NativeStarted = false;
+	if (StartedCRuntime)
 	{
 		_cexit();
 		__native_startup_state = __enative_startup_state.__uninitialized;
-		gk = false;
+		StartedCRuntime = false;
 	}
-	gg = false;
+	ProcessStartupDone = false;
 	return 0;
 }
 
@@ -1528,26 +1528,26 @@ internal static void OnAppDomainUnload(object source, EventArgs arguments)
 {
 	if ((ExitRegistered != 0) && (Interlocked.Exchange(ref ExitHandledFlag, 1) == 0))
 	{
-		bool bLastUser = Interlocked.Decrement(ref gh) == 0;
+		bool bLastUser = Interlocked.Decrement(ref ModuleUserCount) == 0;
 		_app_exit_callback();
 		if (bLastUser)
 		{
-			va();
+			RunModuleExit();
 		}
 	}
 }
 
 [DebuggerStepThrough]
 [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
-internal static unsafe void ReleaseAfterException(b.LanguageSupport* @this, Exception innerException)
+internal static unsafe void ReleaseAfterException(CrtImplementationDetails.LanguageSupport* @this, Exception innerException)
 {
 	try
 	{
-		bool bLastUser = Interlocked.Decrement(ref gh) == 0;
+		bool bLastUser = Interlocked.Decrement(ref ModuleUserCount) == 0;
 		RunAppExitCallback();
 		if (bLastUser)
 		{
-			va();
+			RunModuleExit();
 		}
 	}
 	catch (Exception ex)
@@ -1558,45 +1558,45 @@ internal static unsafe void ReleaseAfterException(b.LanguageSupport* @this, Exce
 
 [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
 [DebuggerStepThrough]
-internal static unsafe void InvokeNativeEntryGuarded(b.LanguageSupport* @this)
+internal static unsafe void InvokeNativeEntryGuarded(CrtImplementationDetails.LanguageSupport* @this)
 {
 	bool hadLockIncremented = false;
 	RuntimeHelpers.PrepareConstrainedRegions();
 	try
 	{
-		SetGcHandleTarget((ak*)@this, "The C++ module failed to load.\n");
+		SetGcHandleTarget((ErrorMessageHandle*)@this, "The C++ module failed to load.\n");
 		RuntimeHelpers.PrepareConstrainedRegions();
 		try
 		{
 		}
 		finally
 		{
-			Interlocked.Increment(ref gh);
+			Interlocked.Increment(ref ModuleUserCount);
 			hadLockIncremented = true;
 		}
-		ux(@this);
+		RunModuleStartup(@this);
 	}
 	catch (Exception ex)
 	{
 		if (hadLockIncremented)
 			ReleaseAfterException(@this, ex);
-		ReportErrorWithException(GetGcHandleTarget((ak*)@this), ex);
+		ReportErrorWithException(GetGcHandleTarget((ErrorMessageHandle*)@this), ex);
 	}
 }
 
-internal static unsafe b.LanguageSupport* CreateNativeHandle(b.LanguageSupport* @this)
+internal static unsafe CrtImplementationDetails.LanguageSupport* CreateNativeHandle(CrtImplementationDetails.LanguageSupport* @this)
 {
-	AllocateGcHandle((ak*)@this);
+	AllocateGcHandle((ErrorMessageHandle*)@this);
 	return @this;
 }
 
-internal static unsafe void FreeNativeHandle(b.LanguageSupport* @this)
+internal static unsafe void FreeNativeHandle(CrtImplementationDetails.LanguageSupport* @this)
 {
-	FreeGcHandle((ak*)@this);
+	FreeGcHandle((ErrorMessageHandle*)@this);
 }
 
 [DebuggerStepThrough]
-internal static unsafe ak* AllocateGcHandle(ak* @this)
+internal static unsafe ErrorMessageHandle* AllocateGcHandle(ErrorMessageHandle* @this)
 {
 	IntPtr hHandle = GCHandle.ToIntPtr(GCHandle.Alloc(null));
 	*((void**)@this) = hHandle.ToPointer();
@@ -1604,7 +1604,7 @@ internal static unsafe ak* AllocateGcHandle(ak* @this)
 }
 
 [DebuggerStepThrough]
-internal static unsafe void FreeGcHandle(ak* @this)
+internal static unsafe void FreeGcHandle(ErrorMessageHandle* @this)
 {
 	GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*((void**)@this)));
 	handle.Free();
@@ -1612,14 +1612,14 @@ internal static unsafe void FreeGcHandle(ak* @this)
 }
 
 [DebuggerStepThrough]
-internal static unsafe ak* SetGcHandleTarget(ak* @this, string value)
+internal static unsafe ErrorMessageHandle* SetGcHandleTarget(ErrorMessageHandle* @this, string value)
 {
 	GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*((void**)@this)));
 	handle.Target = value;
 	return @this;
 }
 
-internal static unsafe string GetGcHandleTarget(ak* @this)
+internal static unsafe string GetGcHandleTarget(ErrorMessageHandle* @this)
 {
 	GCHandle handle = GCHandle.FromIntPtr(new IntPtr(*((void**)@this)));
 	return (string)handle.Target;
@@ -1639,7 +1639,7 @@ internal static unsafe ValueType GetValueTypeFromHandle()
 [return: MarshalAs(UnmanagedType.U1)]
 internal static bool HasNativeHandle()
 {
-	return vn() != null;
+	return GetNativeHandleHolder() != null;
 }
 
 [DebuggerStepThrough]
@@ -1649,7 +1649,7 @@ internal static unsafe void EnsureNativeHandle()
 	{
 		object holder = new object();
 		ValueTypeHandle = null;
-		vm(holder);
+		SetNativeHandleHolder(holder);
 		ExitDepth = 0;
 	}
 	ExitDepth = ExitDepth + 1;
@@ -1669,7 +1669,7 @@ internal static void ReleaseNativeHandleRef()
 	ExitDepth = ExitDepth - 1;
 	if (ExitDepth == 0)
 	{
-		vo();
+		ClearNativeHandleHolder();
 	}
 }
 
@@ -1681,9 +1681,9 @@ internal static unsafe int _initatexit_m()
 	if (TryEnsureNativeHandle() == bVal)
 	{
 		IntPtr block = Marshal.AllocHGlobal(128);
-		gs = (delegate*<void>*)_encode_pointer(block.ToPointer());
-		gt = gs;
-		gr = 32u;
+		__onexitbegin_m = (delegate*<void>*)_encode_pointer(block.ToPointer());
+		__onexitend_m = __onexitbegin_m;
+		__exit_list_size_m = 32u;
 		length = 1;
 	}
 	return length;
@@ -1706,7 +1706,7 @@ internal static unsafe int _initatexit_app_domain()
 [DebuggerStepThrough]
 internal static ModuleHandle GetThisModuleHandle()
 {
-	return typeof(b.ThisModule).Module.ModuleHandle;
+	return typeof(CrtImplementationDetails.ThisModule).Module.ModuleHandle;
 }
 
 [DebuggerStepThrough]
@@ -2606,7 +2606,7 @@ internal static unsafe void ProcessSiteDownEvent(CbmEventSiteDown* @this)
 {
 }
 
-internal static unsafe int CopyNameToBuffer(a.cf* _Dest, sbyte* _Source)
+internal static unsafe int CopyNameToBuffer(CppImplementationDetails.NameBuffer* _Dest, sbyte* _Source)
 {
 	int __retval = strcpy_s((sbyte*)_Dest, 256u, _Source);
 	return __retval;
