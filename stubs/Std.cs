@@ -76,7 +76,7 @@ namespace std
 internal partial class Module1
 {
     // construct a copy of a device info in place
-    internal static unsafe void ua(s_QS_DeviceInfo* _Ptr, s_QS_DeviceInfo* _Val)
+    internal static unsafe void ConstructDeviceInfo(s_QS_DeviceInfo* _Ptr, s_QS_DeviceInfo* _Val)
     {
         s_QS_DeviceInfo* pPlace = (s_QS_DeviceInfo*)PlacementNew(532u, (void*)_Ptr);
         if (pPlace != null)
@@ -86,35 +86,35 @@ internal partial class Module1
     }
 
     // allocate list nodes
-    internal static unsafe std.m._Node* ub(uint _Count, std.m._Node* _Hint)
+    internal static unsafe std.m._Node* NewDeviceInfoNodes(uint _Count, std.m._Node* _Hint)
     {
         return (std.m._Node*)AllocateMemory(_Count * 540u);
     }
 
-    internal static unsafe std.bv._Node* acz(uint _Count, std.bv._Node* _Hint)
+    internal static unsafe std.bv._Node* NewMessageNodes(uint _Count, std.bv._Node* _Hint)
     {
         return (std.bv._Node*)AllocateMemory(_Count * 12u);
     }
 
-    internal static unsafe std.dn._Node* ade(uint _Count, std.dn._Node* _Hint)
+    internal static unsafe std.dn._Node* NewHandlerNodes(uint _Count, std.dn._Node* _Hint)
     {
         return (std.dn._Node*)AllocateMemory(_Count * 12u);
     }
 
-    internal static unsafe std._Aux_cont* adn(uint _Count, std._Aux_cont* _Hint)
+    internal static unsafe std._Aux_cont* NewAuxContainers(uint _Count, std._Aux_cont* _Hint)
     {
         return (std._Aux_cont*)AllocateMemory(_Count * 4u);
     }
 
     // the container that an iterator belongs to
-    internal static unsafe std._Container_base_aux* xb(std._Iterator_base_aux* @this)
+    internal static unsafe std._Container_base_aux* GetIteratorContainer(std._Iterator_base_aux* @this)
     {
         std._Aux_cont* pAux = *((std._Aux_cont**)@this);
         return (pAux == null) ? null : GetAuxContainer(pAux);
     }
 
     // list front
-    internal static unsafe CbmBookmarkBase.Message** aak(std.bs* @this)
+    internal static unsafe CbmBookmarkBase.Message** GetMessageListFront(std.bs* @this)
     {
         std.bs.df itBegin;
         CreateReverseIteratorBegin(@this, &itBegin);
@@ -122,7 +122,7 @@ internal partial class Module1
     }
 
     // list pop front
-    internal static unsafe void aam(std.bs* @this)
+    internal static unsafe void PopMessageListFront(std.bs* @this)
     {
         std.bv._Node* pHead = *((std.bv._Node**)((nint)@this + 20));
         std.bv._Node* pNode = *GetTreeLeftLink(pHead);
@@ -134,12 +134,12 @@ internal partial class Module1
     }
 
     // list storage destructors: free the owned aux container
-    internal static unsafe void aas(std.bw* @this)
+    internal static unsafe void FreeMessageListAux(std.bw* @this)
     {
         FreeAuxContainer((std.bx*)((nint)@this + 4), *((std._Aux_cont**)@this), 1u);
     }
 
-    internal static unsafe void abe(std.dp* @this)
+    internal static unsafe void FreeHandlerListAux(std.dp* @this)
     {
         FreeAuxContainer((std.bx*)((nint)@this + 4), *((std._Aux_cont**)@this), 1u);
     }

@@ -1361,7 +1361,7 @@ internal static unsafe uint GetListMaxSize(std.h* @this)
 
 internal static unsafe void AssignDeviceInfoValue(std.n* @this, s_QS_DeviceInfo* _Ptr, s_QS_DeviceInfo* _Val)
 {
-	ua(_Ptr, _Val);
+	ConstructDeviceInfo(_Ptr, _Val);
 }
 
 internal static unsafe void FreeListNode(std.s* @this, std.m._Node* _Ptr, uint count)
@@ -1371,7 +1371,7 @@ internal static unsafe void FreeListNode(std.s* @this, std.m._Node* _Ptr, uint c
 
 internal static unsafe std.m._Node* AllocateListNodes(std.s* @this, uint _Count)
 {
-	std.m._Node* __retval = ub(_Count, null);
+	std.m._Node* __retval = NewDeviceInfoNodes(_Count, null);
 	return __retval;
 }
 
@@ -1971,8 +1971,8 @@ internal static unsafe CbmBookmarkBase.Message* DequeueMessage(MessageQueue* @th
 	}
 	else
 	{
-		CbmBookmarkBase.Message* pMessage = *((CbmBookmarkBase.Message**)aak((std.bs*)((nint)@this + 4)));
-		aam((std.bs*)((nint)@this + 4));
+		CbmBookmarkBase.Message* pMessage = *((CbmBookmarkBase.Message**)GetMessageListFront((std.bs*)((nint)@this + 4)));
+		PopMessageListFront((std.bs*)((nint)@this + 4));
 		SetEvent(*((void**)((nint)@this + 32)));
 		__retval = pMessage;
 	}
@@ -2079,7 +2079,7 @@ internal static unsafe EventHandler** GetMapValueReference(std.dg.dh* @this)
 	{
 		_invalid_parameter_noinfo();
 	}
-	if (*((std.dn._Node**)((nint)@this + 4)) == *((std.dn._Node**)((nint)xb((std._Iterator_base_aux*)@this) + 20)))
+	if (*((std.dn._Node**)((nint)@this + 4)) == *((std.dn._Node**)((nint)GetIteratorContainer((std._Iterator_base_aux*)@this) + 20)))
 	{
 		_invalid_parameter_noinfo();
 	}
@@ -2099,7 +2099,7 @@ internal static unsafe CbmBookmarkBase.Message** GetMessageReference(std.bs.de* 
 	{
 		_invalid_parameter_noinfo();
 	}
-	if (*((std.bv._Node**)((nint)@this + 4)) == *((std.bv._Node**)((nint)xb((std._Iterator_base_aux*)@this) + 20)))
+	if (*((std.bv._Node**)((nint)@this + 4)) == *((std.bv._Node**)((nint)GetIteratorContainer((std._Iterator_base_aux*)@this) + 20)))
 	{
 		_invalid_parameter_noinfo();
 	}
@@ -2113,7 +2113,7 @@ internal static unsafe std.bs.de* AdvanceMessageIterator(std.bs.de* @this)
 	{
 		_invalid_parameter_noinfo();
 	}
-	if (*((std.bv._Node**)((nint)@this + 4)) == *((std.bv._Node**)((nint)xb((std._Iterator_base_aux*)@this) + 20)))
+	if (*((std.bv._Node**)((nint)@this + 4)) == *((std.bv._Node**)((nint)GetIteratorContainer((std._Iterator_base_aux*)@this) + 20)))
 	{
 		_invalid_parameter_noinfo();
 	}
@@ -2149,12 +2149,12 @@ internal static unsafe void DestroyMapBase(std.dm* @this)
 
 internal static unsafe void DestroyTreeNodes(std.bv* @this)
 {
-	aas((std.bw*)@this);
+	FreeMessageListAux((std.bw*)@this);
 }
 
 internal static unsafe void DestroyMapNodes(std.dn* @this)
 {
-	abe((std.dp*)@this);
+	FreeHandlerListAux((std.dp*)@this);
 }
 
 internal static unsafe std.bv._Node** GetTreeLeftLink(std.bv._Node* _Pnode)
@@ -2265,7 +2265,7 @@ internal static unsafe std.dg.dh* AdvanceMapIterator(std.dg.dh* @this)
 	{
 		_invalid_parameter_noinfo();
 	}
-	if (*((std.dn._Node**)((nint)@this + 4)) == *((std.dn._Node**)((nint)xb((std._Iterator_base_aux*)@this) + 20)))
+	if (*((std.dn._Node**)((nint)@this + 4)) == *((std.dn._Node**)((nint)GetIteratorContainer((std._Iterator_base_aux*)@this) + 20)))
 	{
 		_invalid_parameter_noinfo();
 	}
@@ -2336,7 +2336,7 @@ internal static unsafe void FreeAuxContainer(std.bx* @this, std._Aux_cont* _Ptr,
 
 internal static unsafe std.bv._Node* AllocateTreeNodes(std.bz* @this, uint _Count)
 {
-	std.bv._Node* __retval = acz(_Count, null);
+	std.bv._Node* __retval = NewMessageNodes(_Count, null);
 	return __retval;
 }
 
@@ -2352,7 +2352,7 @@ internal static unsafe void DestroyTreeNodeLink(std.ca* @this, std.bv._Node** _P
 
 internal static unsafe std.dn._Node* AllocateMapNodes(std.dq* @this, uint _Count)
 {
-	std.dn._Node* __retval = ade(_Count, null);
+	std.dn._Node* __retval = NewHandlerNodes(_Count, null);
 	return __retval;
 }
 
@@ -2464,7 +2464,7 @@ internal static unsafe uint GetMapAllocatorMaxCount(std.CopyAssignHelperB* @this
 
 internal static unsafe std._Aux_cont* AllocateAuxContainer(std.bx* @this, uint _Count)
 {
-	std._Aux_cont* __retval = adn(_Count, null);
+	std._Aux_cont* __retval = NewAuxContainers(_Count, null);
 	return __retval;
 }
 
