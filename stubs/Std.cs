@@ -117,19 +117,19 @@ internal partial class Module1
     internal static unsafe CbmBookmarkBase.Message** GetMessageListFront(std.bs* @this)
     {
         std.bs.df itBegin;
-        CreateReverseIteratorBegin(@this, &itBegin);
-        return GetReverseIteratorMessage(&itBegin);
+        CreateMessageListBegin(@this, &itBegin);
+        return GetMessageListIteratorValue(&itBegin);
     }
 
     // list pop front
     internal static unsafe void PopMessageListFront(std.bs* @this)
     {
         std.bv._Node* pHead = *((std.bv._Node**)((nint)@this + 20));
-        std.bv._Node* pNode = *GetTreeLeftLink(pHead);
-        *GetTreeLeftLink(pHead) = *GetTreeLeftLink(pNode);
-        *GetTreeRightLink(*GetTreeLeftLink(pNode)) = pHead;
-        DestroyTreeNodeValue((std.bz*)((nint)@this + 8), pNode);
-        FreeTreeNode((std.bz*)((nint)@this + 8), pNode, 1u);
+        std.bv._Node* pNode = *GetMessageNodeNext(pHead);
+        *GetMessageNodeNext(pHead) = *GetMessageNodeNext(pNode);
+        *GetMessageNodePrev(*GetMessageNodeNext(pNode)) = pHead;
+        DestroyMessageNodeValue((std.bz*)((nint)@this + 8), pNode);
+        FreeMessageNode((std.bz*)((nint)@this + 8), pNode, 1u);
         *((int*)((nint)@this + 24)) = *((int*)((nint)@this + 24)) - 1;
     }
 

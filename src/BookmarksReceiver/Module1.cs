@@ -1317,19 +1317,19 @@ internal static string GetAlarmTypeName(e_QS_AlarmType eAlarmType)
 	return __retval;
 }
 
-internal static unsafe std.h.j* CreateListNode(std.h* @this, std.h.j* __retval)
+internal static unsafe std.h.j* CreateListEnd(std.h* @this, std.h.j* __retval)
 {
 	InitializeListIterator(__retval, *((std.m._Node**)((nint)@this + 20)), @this);
 	return __retval;
 }
 
-internal static unsafe std.m._Node** GetNodeHeadPointer(std.m._Node* _Pnode)
+internal static unsafe std.m._Node** GetNodeNextPointer(std.m._Node* _Pnode)
 {
 	std.m._Node** __retval = (std.m._Node**)(_Pnode);
 	return __retval;
 }
 
-internal static unsafe std.m._Node** GetNodeNextPointer(std.m._Node* _Pnode)
+internal static unsafe std.m._Node** GetNodePrevPointer(std.m._Node* _Pnode)
 {
 	std.m._Node** __retval = (std.m._Node**)((nint)_Pnode + 4);
 	return __retval;
@@ -2006,74 +2006,74 @@ internal static unsafe bool ClearMessageQueue(MessageQueue* @this)
 	}
 	else
 	{
-		ClearTreeNodes((std.bs*)((nint)@this + 4));
+		ClearMessageNodes((std.bs*)((nint)@this + 4));
 		SetEvent(*((void**)((nint)@this + 32)));
 		__retval = true;
 	}
 	return __retval;
 }
 
-internal static unsafe std.bs.df* CreateReverseIteratorBegin(std.bs* @this, std.bs.df* __retval)
+internal static unsafe std.bs.df* CreateMessageListBegin(std.bs* @this, std.bs.df* __retval)
 {
-	InitializeReverseIteratorEnd(__retval, *GetTreeLeftLink(*((std.bv._Node**)((nint)@this + 20))), @this);
+	InitializeMessageListIterator(__retval, *GetMessageNodeNext(*((std.bv._Node**)((nint)@this + 20))), @this);
 	return __retval;
 }
 
-internal static unsafe std.bs.df* CreateIteratorBegin(std.bs* @this, std.bs.df* __retval)
+internal static unsafe std.bs.df* CreateMessageListEnd(std.bs* @this, std.bs.df* __retval)
 {
-	InitializeReverseIteratorEnd(__retval, *((std.bv._Node**)((nint)@this + 20)), @this);
+	InitializeMessageListIterator(__retval, *((std.bv._Node**)((nint)@this + 20)), @this);
 	return __retval;
 }
 
-internal static unsafe void ClearTreeNodes(std.bs* @this)
+internal static unsafe void ClearMessageNodes(std.bs* @this)
 {
-	std.bv._Node* pNodeToDel = *GetTreeLeftLink(*((std.bv._Node**)((nint)@this + 20)));
-	*GetTreeLeftLink(*((std.bv._Node**)((nint)@this + 20))) = *((std.bv._Node**)((nint)@this + 20));
-	*GetTreeRightLink(*((std.bv._Node**)((nint)@this + 20))) = *((std.bv._Node**)((nint)@this + 20));
+	std.bv._Node* pNodeToDel = *GetMessageNodeNext(*((std.bv._Node**)((nint)@this + 20)));
+	*GetMessageNodeNext(*((std.bv._Node**)((nint)@this + 20))) = *((std.bv._Node**)((nint)@this + 20));
+	*GetMessageNodePrev(*((std.bv._Node**)((nint)@this + 20))) = *((std.bv._Node**)((nint)@this + 20));
 	*((int*)((nint)@this + 24)) = 0;
 	while (pNodeToDel != *((std.bv._Node**)((nint)@this + 20)))
 	{
-		std.bv._Node* pNextNode = *GetTreeLeftLink(pNodeToDel);
-		DestroyTreeNodeValue((std.bz*)((nint)@this + 8), pNodeToDel);
-		FreeTreeNode((std.bz*)((nint)@this + 8), pNodeToDel, 1u);
+		std.bv._Node* pNextNode = *GetMessageNodeNext(pNodeToDel);
+		DestroyMessageNodeValue((std.bz*)((nint)@this + 8), pNodeToDel);
+		FreeMessageNode((std.bz*)((nint)@this + 8), pNodeToDel, 1u);
 		pNodeToDel = pNextNode;
 	}
 }
 
-internal static unsafe std.dg.di* CreateMapIteratorBegin(std.dg* @this, std.dg.di* __retval)
+internal static unsafe std.dg.di* CreateHandlerListBegin(std.dg* @this, std.dg.di* __retval)
 {
-	InitializeMapIteratorEnd(__retval, *GetMapLeftLink(*((std.dn._Node**)((nint)@this + 20))), @this);
+	InitializeHandlerListIterator(__retval, *GetHandlerNodeNext(*((std.dn._Node**)((nint)@this + 20))), @this);
 	return __retval;
 }
 
-internal static unsafe std.dg.di* CreateMapIteratorEnd(std.dg* @this, std.dg.di* __retval)
+internal static unsafe std.dg.di* CreateHandlerListEnd(std.dg* @this, std.dg.di* __retval)
 {
-	InitializeMapIteratorEnd(__retval, *((std.dn._Node**)((nint)@this + 20)), @this);
+	InitializeHandlerListIterator(__retval, *((std.dn._Node**)((nint)@this + 20)), @this);
 	return __retval;
 }
 
-internal static unsafe uint GetMapSize(std.dg* @this)
+internal static unsafe uint GetHandlerCount(std.dg* @this)
 {
 	uint __retval = (uint)(*((int*)((nint)@this + 24)));
 	return __retval;
 }
 
-internal static unsafe void ClearMapNodes(std.dg* @this)
+internal static unsafe void ClearHandlerNodes(std.dg* @this)
 {
-	std.dn._Node* pNodeToDel = *GetMapLeftLink(*((std.dn._Node**)((nint)@this + 20)));
-	*GetMapLeftLink(*((std.dn._Node**)((nint)@this + 20))) = *((std.dn._Node**)((nint)@this + 20));
-	*GetMapRightLink(*((std.dn._Node**)((nint)@this + 20))) = *((std.dn._Node**)((nint)@this + 20));
+	std.dn._Node* pNodeToDel = *GetHandlerNodeNext(*((std.dn._Node**)((nint)@this + 20)));
+	*GetHandlerNodeNext(*((std.dn._Node**)((nint)@this + 20))) = *((std.dn._Node**)((nint)@this + 20));
+	*GetHandlerNodePrev(*((std.dn._Node**)((nint)@this + 20))) = *((std.dn._Node**)((nint)@this + 20));
 	*((int*)((nint)@this + 24)) = 0;
 	while (pNodeToDel != *((std.dn._Node**)((nint)@this + 20)))
 	{
-		std.dn._Node* pNextNode = *GetMapLeftLink(pNodeToDel);
-		DestroyMapNodeValue((std.dq*)((nint)@this + 8), pNodeToDel);
-		FreeMapNode((std.dq*)((nint)@this + 8), pNodeToDel, 1u);
+		std.dn._Node* pNextNode = *GetHandlerNodeNext(pNodeToDel);
+		DestroyHandlerNodeValue((std.dq*)((nint)@this + 8), pNodeToDel);
+		FreeHandlerNode((std.dq*)((nint)@this + 8), pNodeToDel, 1u);
 		pNodeToDel = pNextNode;
 	}
 }
 
-internal static unsafe EventHandler** GetMapValueReference(std.dg.dh* @this)
+internal static unsafe EventHandler** GetHandlerReference(std.dg.dh* @this)
 {
 	if (!IteratorIsValid((std._Iterator_base_aux*)@this))
 	{
@@ -2083,14 +2083,14 @@ internal static unsafe EventHandler** GetMapValueReference(std.dg.dh* @this)
 	{
 		_invalid_parameter_noinfo();
 	}
-	EventHandler** __retval = GetMapValueHandle(*((std.dn._Node**)((nint)@this + 4)));
+	EventHandler** __retval = GetHandlerNodeValue(*((std.dn._Node**)((nint)@this + 4)));
 	return __retval;
 }
 
 [return: MarshalAs(UnmanagedType.U1)]
-internal static unsafe bool MapIteratorNotEqual(std.dg.dh* @this, std.dg.dh* _Right)
+internal static unsafe bool HandlerIteratorNotEqual(std.dg.dh* @this, std.dg.dh* _Right)
 {
-	return !MapIteratorEqual(@this, _Right);
+	return !HandlerIteratorEqual(@this, _Right);
 }
 
 internal static unsafe CbmBookmarkBase.Message** GetMessageReference(std.bs.de* @this)
@@ -2103,7 +2103,7 @@ internal static unsafe CbmBookmarkBase.Message** GetMessageReference(std.bs.de* 
 	{
 		_invalid_parameter_noinfo();
 	}
-	CbmBookmarkBase.Message** __retval = GetTreeMessageValue(*((std.bv._Node**)((nint)@this + 4)));
+	CbmBookmarkBase.Message** __retval = GetMessageNodeValue(*((std.bv._Node**)((nint)@this + 4)));
 	return __retval;
 }
 
@@ -2117,7 +2117,7 @@ internal static unsafe std.bs.de* AdvanceMessageIterator(std.bs.de* @this)
 	{
 		_invalid_parameter_noinfo();
 	}
-	*((std.bv._Node**)((nint)@this + 4)) = *GetTreeLeftLink(*((std.bv._Node**)((nint)@this + 4)));
+	*((std.bv._Node**)((nint)@this + 4)) = *GetMessageNodeNext(*((std.bv._Node**)((nint)@this + 4)));
 	return @this;
 }
 
@@ -2127,49 +2127,49 @@ internal static unsafe bool MessageIteratorNotEqual(std.bs.de* @this, std.bs.de*
 	return !MessageIteratorEqual(@this, _Right);
 }
 
-internal static unsafe void DestroyTreeHead(std.bt* @this)
+internal static unsafe void DestroyMessageListHead(std.bt* @this)
 {
-	DestroyTreeBase((std.bu*)@this);
+	DestroyMessageListBase((std.bu*)@this);
 }
 
-internal static unsafe void DestroyMapHead(std.dl* @this)
+internal static unsafe void DestroyHandlerListHead(std.dl* @this)
 {
-	DestroyMapBase((std.dm*)@this);
+	DestroyHandlerListBase((std.dm*)@this);
 }
 
-internal static unsafe void DestroyTreeBase(std.bu* @this)
+internal static unsafe void DestroyMessageListBase(std.bu* @this)
 {
-	DestroyTreeNodes((std.bv*)@this);
+	DestroyMessageListNodes((std.bv*)@this);
 }
 
-internal static unsafe void DestroyMapBase(std.dm* @this)
+internal static unsafe void DestroyHandlerListBase(std.dm* @this)
 {
-	DestroyMapNodes((std.dn*)@this);
+	DestroyHandlerListNodes((std.dn*)@this);
 }
 
-internal static unsafe void DestroyTreeNodes(std.bv* @this)
+internal static unsafe void DestroyMessageListNodes(std.bv* @this)
 {
 	FreeMessageListAux((std.bw*)@this);
 }
 
-internal static unsafe void DestroyMapNodes(std.dn* @this)
+internal static unsafe void DestroyHandlerListNodes(std.dn* @this)
 {
 	FreeHandlerListAux((std.dp*)@this);
 }
 
-internal static unsafe std.bv._Node** GetTreeLeftLink(std.bv._Node* _Pnode)
+internal static unsafe std.bv._Node** GetMessageNodeNext(std.bv._Node* _Pnode)
 {
 	std.bv._Node** __retval = (std.bv._Node**)(_Pnode);
 	return __retval;
 }
 
-internal static unsafe std.bv._Node** GetTreeRightLink(std.bv._Node* _Pnode)
+internal static unsafe std.bv._Node** GetMessageNodePrev(std.bv._Node* _Pnode)
 {
 	std.bv._Node** __retval = (std.bv._Node**)((nint)_Pnode + 4);
 	return __retval;
 }
 
-internal static unsafe CbmBookmarkBase.Message** GetTreeMessageValue(std.bv._Node* _Pnode)
+internal static unsafe CbmBookmarkBase.Message** GetMessageNodeValue(std.bv._Node* _Pnode)
 {
 	CbmBookmarkBase.Message** __retval = (CbmBookmarkBase.Message**)((nint)_Pnode + 8);
 	return __retval;
@@ -2181,12 +2181,12 @@ internal static unsafe uint GetMessageQueueCount(std.bs* @this)
 	return __retval;
 }
 
-internal static unsafe void ClearMessageTree(std.bs* @this)
+internal static unsafe void ClearMessageList(std.bs* @this)
 {
-	ClearTreeNodes(@this);
-	DestroyTreeNodeLink((std.ca*)((nint)@this + 12), GetTreeLeftLink(*((std.bv._Node**)((nint)@this + 20))));
-	DestroyTreeNodeLink((std.ca*)((nint)@this + 12), GetTreeRightLink(*((std.bv._Node**)((nint)@this + 20))));
-	FreeTreeNode((std.bz*)((nint)@this + 8), *((std.bv._Node**)((nint)@this + 20)), 1u);
+	ClearMessageNodes(@this);
+	DestroyMessageNodeLink((std.ca*)((nint)@this + 12), GetMessageNodeNext(*((std.bv._Node**)((nint)@this + 20))));
+	DestroyMessageNodeLink((std.ca*)((nint)@this + 12), GetMessageNodePrev(*((std.bv._Node**)((nint)@this + 20))));
+	FreeMessageNode((std.bz*)((nint)@this + 8), *((std.bv._Node**)((nint)@this + 20)), 1u);
 	*((std.bv._Node**)((nint)@this + 20)) = null;
 }
 
@@ -2201,65 +2201,65 @@ internal static unsafe std.CopyAssignHelperA* CopyAllocatorBase(std.CopyAssignHe
 	return @this;
 }
 
-internal static unsafe void FreeTreeNode(std.bz* @this, std.bv._Node* _Ptr, uint count)
+internal static unsafe void FreeMessageNode(std.bz* @this, std.bv._Node* _Ptr, uint count)
 {
 	delete((void*)_Ptr);
 }
 
-internal static unsafe void DestroyTreeNodeValue(std.bz* @this, std.bv._Node* _Ptr)
+internal static unsafe void DestroyMessageNodeValue(std.bz* @this, std.bv._Node* _Ptr)
 {
-	ReleaseTreeNode(_Ptr);
+	ReleaseMessageNode(_Ptr);
 }
 
-internal static unsafe std.dn._Node** GetMapLeftLink(std.dn._Node* _Pnode)
+internal static unsafe std.dn._Node** GetHandlerNodeNext(std.dn._Node* _Pnode)
 {
 	std.dn._Node** __retval = (std.dn._Node**)(_Pnode);
 	return __retval;
 }
 
-internal static unsafe std.dn._Node** GetMapRightLink(std.dn._Node* _Pnode)
+internal static unsafe std.dn._Node** GetHandlerNodePrev(std.dn._Node* _Pnode)
 {
 	std.dn._Node** __retval = (std.dn._Node**)((nint)_Pnode + 4);
 	return __retval;
 }
 
-internal static unsafe EventHandler** GetMapValueHandle(std.dn._Node* _Pnode)
+internal static unsafe EventHandler** GetHandlerNodeValue(std.dn._Node* _Pnode)
 {
 	EventHandler** __retval = (EventHandler**)((nint)_Pnode + 8);
 	return __retval;
 }
 
-internal static unsafe void ClearMapContainer(std.dg* @this)
+internal static unsafe void ClearHandlerList(std.dg* @this)
 {
-	ClearMapNodes(@this);
-	DestroyMapNodeLink((std.dr*)((nint)@this + 12), GetMapLeftLink(*((std.dn._Node**)((nint)@this + 20))));
-	DestroyMapNodeLink((std.dr*)((nint)@this + 12), GetMapRightLink(*((std.dn._Node**)((nint)@this + 20))));
-	FreeMapNode((std.dq*)((nint)@this + 8), *((std.dn._Node**)((nint)@this + 20)), 1u);
+	ClearHandlerNodes(@this);
+	DestroyHandlerNodeLink((std.dr*)((nint)@this + 12), GetHandlerNodeNext(*((std.dn._Node**)((nint)@this + 20))));
+	DestroyHandlerNodeLink((std.dr*)((nint)@this + 12), GetHandlerNodePrev(*((std.dn._Node**)((nint)@this + 20))));
+	FreeHandlerNode((std.dq*)((nint)@this + 8), *((std.dn._Node**)((nint)@this + 20)), 1u);
 	*((std.dn._Node**)((nint)@this + 20)) = null;
 }
 
-internal static unsafe std.CopyAssignHelperB* CopyMapAllocatorBase(std.CopyAssignHelperB* @this)
+internal static unsafe std.CopyAssignHelperB* CopyHandlerAllocatorBase(std.CopyAssignHelperB* @this)
 {
 	return @this;
 }
 
 [SpecialName]
-internal static unsafe std.CopyAssignHelperB* CopyMapAllocatorBase(std.CopyAssignHelperB* @this, std.CopyAssignHelperB* other)
+internal static unsafe std.CopyAssignHelperB* CopyHandlerAllocatorBase(std.CopyAssignHelperB* @this, std.CopyAssignHelperB* other)
 {
 	return @this;
 }
 
-internal static unsafe void FreeMapNode(std.dq* @this, std.dn._Node* _Ptr, uint count)
+internal static unsafe void FreeHandlerNode(std.dq* @this, std.dn._Node* _Ptr, uint count)
 {
 	delete((void*)_Ptr);
 }
 
-internal static unsafe void DestroyMapNodeValue(std.dq* @this, std.dn._Node* _Ptr)
+internal static unsafe void DestroyHandlerNodeValue(std.dq* @this, std.dn._Node* _Ptr)
 {
-	ReleaseMapNode(_Ptr);
+	ReleaseHandlerNode(_Ptr);
 }
 
-internal static unsafe std.dg.dh* AdvanceMapIterator(std.dg.dh* @this)
+internal static unsafe std.dg.dh* AdvanceHandlerIterator(std.dg.dh* @this)
 {
 	if (!IteratorIsValid((std._Iterator_base_aux*)@this))
 	{
@@ -2269,12 +2269,12 @@ internal static unsafe std.dg.dh* AdvanceMapIterator(std.dg.dh* @this)
 	{
 		_invalid_parameter_noinfo();
 	}
-	*((std.dn._Node**)((nint)@this + 4)) = *GetMapLeftLink(*((std.dn._Node**)((nint)@this + 4)));
+	*((std.dn._Node**)((nint)@this + 4)) = *GetHandlerNodeNext(*((std.dn._Node**)((nint)@this + 4)));
 	return @this;
 }
 
 [return: MarshalAs(UnmanagedType.U1)]
-internal static unsafe bool MapIteratorEqual(std.dg.dh* @this, std.dg.dh* _Right)
+internal static unsafe bool HandlerIteratorEqual(std.dg.dh* @this, std.dg.dh* _Right)
 {
 	if (!IteratorIsValid((std._Iterator_base_aux*)@this) || !IteratorsEqual((std._Iterator_base_aux*)@this, (std._Iterator_base_aux*)_Right))
 	{
@@ -2283,21 +2283,21 @@ internal static unsafe bool MapIteratorEqual(std.dg.dh* @this, std.dg.dh* _Right
 	return *((std.dn._Node**)((nint)@this + 4)) == *((std.dn._Node**)((nint)_Right + 4));
 }
 
-internal static unsafe std.dg.di* InitializeMapIteratorEnd(std.dg.di* @this, std.dn._Node* _Pnode, std.dg* _Plist)
+internal static unsafe std.dg.di* InitializeHandlerListIterator(std.dg.di* @this, std.dn._Node* _Pnode, std.dg* _Plist)
 {
-	InitializeMapIterator((std.dg.dh*)@this, _Pnode, _Plist);
+	InitializeHandlerIterator((std.dg.dh*)@this, _Pnode, _Plist);
 	return @this;
 }
 
-internal static unsafe EventHandler** GetMapIteratorHandle(std.dg.di* @this)
+internal static unsafe EventHandler** GetHandlerListIteratorValue(std.dg.di* @this)
 {
-	EventHandler** __retval = GetMapValueReference((std.dg.dh*)@this);
+	EventHandler** __retval = GetHandlerReference((std.dg.dh*)@this);
 	return __retval;
 }
 
-internal static unsafe std.dg.di* AdvanceMapIteratorForward(std.dg.di* @this)
+internal static unsafe std.dg.di* AdvanceHandlerListIterator(std.dg.di* @this)
 {
-	AdvanceMapIterator((std.dg.dh*)@this);
+	AdvanceHandlerIterator((std.dg.dh*)@this);
 	return @this;
 }
 
@@ -2311,19 +2311,19 @@ internal static unsafe bool MessageIteratorEqual(std.bs.de* @this, std.bs.de* _R
 	return *((std.bv._Node**)((nint)@this + 4)) == *((std.bv._Node**)((nint)_Right + 4));
 }
 
-internal static unsafe std.bs.df* InitializeReverseIteratorEnd(std.bs.df* @this, std.bv._Node* _Pnode, std.bs* _Plist)
+internal static unsafe std.bs.df* InitializeMessageListIterator(std.bs.df* @this, std.bv._Node* _Pnode, std.bs* _Plist)
 {
 	InitializeMessageIterator((std.bs.de*)@this, _Pnode, _Plist);
 	return @this;
 }
 
-internal static unsafe CbmBookmarkBase.Message** GetReverseIteratorMessage(std.bs.df* @this)
+internal static unsafe CbmBookmarkBase.Message** GetMessageListIteratorValue(std.bs.df* @this)
 {
 	CbmBookmarkBase.Message** __retval = GetMessageReference((std.bs.de*)@this);
 	return __retval;
 }
 
-internal static unsafe std.bs.df* AdvanceReverseIterator(std.bs.df* @this)
+internal static unsafe std.bs.df* AdvanceMessageListIterator(std.bs.df* @this)
 {
 	AdvanceMessageIterator((std.bs.de*)@this);
 	return @this;
@@ -2334,41 +2334,41 @@ internal static unsafe void FreeAuxContainer(std.bx* @this, std._Aux_cont* _Ptr,
 	delete((void*)_Ptr);
 }
 
-internal static unsafe std.bv._Node* AllocateTreeNodes(std.bz* @this, uint _Count)
+internal static unsafe std.bv._Node* AllocateMessageNodes(std.bz* @this, uint _Count)
 {
 	std.bv._Node* __retval = NewMessageNodes(_Count, null);
 	return __retval;
 }
 
-internal static unsafe void AssignTreeNodeLink(std.ca* @this, std.bv._Node** _Ptr, std.bv._Node** _Val)
+internal static unsafe void AssignMessageNodeLink(std.ca* @this, std.bv._Node** _Ptr, std.bv._Node** _Val)
 {
-	ConstructTreeNodeLink(_Ptr, _Val);
+	ConstructMessageNodeLink(_Ptr, _Val);
 }
 
-internal static unsafe void DestroyTreeNodeLink(std.ca* @this, std.bv._Node** _Ptr)
+internal static unsafe void DestroyMessageNodeLink(std.ca* @this, std.bv._Node** _Ptr)
 {
-	DestroyTreeNodeLinkStorage(_Ptr);
+	DestroyMessageNodeLinkStorage(_Ptr);
 }
 
-internal static unsafe std.dn._Node* AllocateMapNodes(std.dq* @this, uint _Count)
+internal static unsafe std.dn._Node* AllocateHandlerNodes(std.dq* @this, uint _Count)
 {
 	std.dn._Node* __retval = NewHandlerNodes(_Count, null);
 	return __retval;
 }
 
-internal static unsafe void AssignMapNodeLink(std.dr* @this, std.dn._Node** _Ptr, std.dn._Node** _Val)
+internal static unsafe void AssignHandlerNodeLink(std.dr* @this, std.dn._Node** _Ptr, std.dn._Node** _Val)
 {
-	ConstructMapNodeLink(_Ptr, _Val);
+	ConstructHandlerNodeLink(_Ptr, _Val);
 }
 
-internal static unsafe void DestroyMapNodeLink(std.dr* @this, std.dn._Node** _Ptr)
+internal static unsafe void DestroyHandlerNodeLink(std.dr* @this, std.dn._Node** _Ptr)
 {
-	DestroyMapNodeLinkStorage(_Ptr);
+	DestroyHandlerNodeLinkStorage(_Ptr);
 }
 
-internal static unsafe std.dg.dh* InitializeMapIterator(std.dg.dh* @this, std.dn._Node* _Pnode, std.dg* _Plist)
+internal static unsafe std.dg.dh* InitializeHandlerIterator(std.dg.dh* @this, std.dn._Node* _Pnode, std.dg* _Plist)
 {
-	InitializeMapIteratorBase((std.ds*)@this);
+	InitializeHandlerIteratorBase((std.ds*)@this);
 	*((std.dn._Node**)((nint)@this + 4)) = _Pnode;
 	if (_Plist == null)
 	{
@@ -2378,7 +2378,7 @@ internal static unsafe std.dg.dh* InitializeMapIterator(std.dg.dh* @this, std.dn
 	return @this;
 }
 
-internal static unsafe std.dn._Node* GetMapIteratorNode(std.dg.dh* @this)
+internal static unsafe std.dn._Node* GetHandlerIteratorNode(std.dg.dh* @this)
 {
 	std.dn._Node* __retval = *((std.dn._Node**)((nint)@this + 4));
 	return __retval;
@@ -2402,9 +2402,9 @@ internal static unsafe std.bv._Node* GetMessageIteratorNode(std.bs.de* @this)
 	return __retval;
 }
 
-internal static unsafe std.ds* InitializeMapIteratorBase(std.ds* @this)
+internal static unsafe std.ds* InitializeHandlerIteratorBase(std.ds* @this)
 {
-	InitializeMapIteratorParent((std.dv*)@this);
+	InitializeHandlerIteratorParent((std.dv*)@this);
 	return @this;
 }
 
@@ -2414,7 +2414,7 @@ internal static unsafe std.du* InitializeMessageIteratorBase(std.du* @this)
 	return @this;
 }
 
-internal static unsafe std.dv* InitializeMapIteratorParent(std.dv* @this)
+internal static unsafe std.dv* InitializeHandlerIteratorParent(std.dv* @this)
 {
 	InitializeIteratorBase((std._Iterator_base_aux*)@this);
 	return @this;
@@ -2426,7 +2426,7 @@ internal static unsafe std.dw* InitializeMessageIteratorParent(std.dw* @this)
 	return @this;
 }
 
-internal static unsafe uint GetTreeMaxSize(std.bs* @this)
+internal static unsafe uint GetMessageListMaxSize(std.bs* @this)
 {
 	uint __retval = GetAllocatorMaxCount((std.CopyAssignHelperA*)((nint)@this + 16));
 	return __retval;
@@ -2437,9 +2437,9 @@ internal static unsafe void AssignMessagePointer(std.CopyAssignHelperA* @this, C
 	ConstructMessagePointer(_Ptr, _Val);
 }
 
-internal static unsafe uint GetMapMaxSize(std.dg* @this)
+internal static unsafe uint GetHandlerListMaxSize(std.dg* @this)
 {
-	uint __retval = GetMapAllocatorMaxCount((std.CopyAssignHelperB*)((nint)@this + 16));
+	uint __retval = GetHandlerAllocatorMaxCount((std.CopyAssignHelperB*)((nint)@this + 16));
 	return __retval;
 }
 
@@ -2455,7 +2455,7 @@ internal static unsafe uint GetAllocatorMaxCount(std.CopyAssignHelperA* @this)
 	return __retval;
 }
 
-internal static unsafe uint GetMapAllocatorMaxCount(std.CopyAssignHelperB* @this)
+internal static unsafe uint GetHandlerAllocatorMaxCount(std.CopyAssignHelperB* @this)
 {
 	uint __count = 1073741823u;
 	uint __retval = (0u < __count) ? __count : 1u;
@@ -2468,20 +2468,20 @@ internal static unsafe std._Aux_cont* AllocateAuxContainer(std.bx* @this, uint _
 	return __retval;
 }
 
-internal static unsafe void ReleaseTreeNode(std.bv._Node* _Ptr)
+internal static unsafe void ReleaseMessageNode(std.bv._Node* _Ptr)
 {
 }
 
-internal static unsafe void ReleaseMapNode(std.dn._Node* _Ptr)
+internal static unsafe void ReleaseHandlerNode(std.dn._Node* _Ptr)
 {
 }
 
-internal static unsafe std.ca* InitializeTreeLinkAllocator(std.ca* @this, std.CopyAssignHelperA* allocator)
+internal static unsafe std.ca* InitializeMessageLinkAllocator(std.ca* @this, std.CopyAssignHelperA* allocator)
 {
 	return @this;
 }
 
-internal static unsafe void ConstructTreeNodeLink(std.bv._Node** _Ptr, std.bv._Node** _Val)
+internal static unsafe void ConstructMessageNodeLink(std.bv._Node** _Ptr, std.bv._Node** _Val)
 {
 	std.bv._Node** pPlace = (std.bv._Node**)PlacementNew(4u, (void*)_Ptr);
 	if (pPlace != null)
@@ -2490,16 +2490,16 @@ internal static unsafe void ConstructTreeNodeLink(std.bv._Node** _Ptr, std.bv._N
 	}
 }
 
-internal static unsafe void DestroyTreeNodeLinkStorage(std.bv._Node** _Ptr)
+internal static unsafe void DestroyMessageNodeLinkStorage(std.bv._Node** _Ptr)
 {
 }
 
-internal static unsafe std.dr* InitializeMapLinkAllocator(std.dr* @this, std.CopyAssignHelperB* allocator)
+internal static unsafe std.dr* InitializeHandlerLinkAllocator(std.dr* @this, std.CopyAssignHelperB* allocator)
 {
 	return @this;
 }
 
-internal static unsafe void ConstructMapNodeLink(std.dn._Node** _Ptr, std.dn._Node** _Val)
+internal static unsafe void ConstructHandlerNodeLink(std.dn._Node** _Ptr, std.dn._Node** _Val)
 {
 	std.dn._Node** pPlace = (std.dn._Node**)PlacementNew(4u, (void*)_Ptr);
 	if (pPlace != null)
@@ -2508,11 +2508,11 @@ internal static unsafe void ConstructMapNodeLink(std.dn._Node** _Ptr, std.dn._No
 	}
 }
 
-internal static unsafe void DestroyMapNodeLinkStorage(std.dn._Node** _Ptr)
+internal static unsafe void DestroyHandlerNodeLinkStorage(std.dn._Node** _Ptr)
 {
 }
 
-internal static unsafe std.bz* InitializeTreeNodeAllocator(std.bz* @this, std.CopyAssignHelperA* allocator)
+internal static unsafe std.bz* InitializeMessageNodeAllocator(std.bz* @this, std.CopyAssignHelperA* allocator)
 {
 	return @this;
 }
@@ -2526,7 +2526,7 @@ internal static unsafe void ConstructMessagePointer(CbmBookmarkBase.Message** _P
 	}
 }
 
-internal static unsafe std.dq* InitializeMapNodeAllocator(std.dq* @this, std.CopyAssignHelperB* allocator)
+internal static unsafe std.dq* InitializeHandlerNodeAllocator(std.dq* @this, std.CopyAssignHelperB* allocator)
 {
 	return @this;
 }
@@ -2545,7 +2545,7 @@ internal static unsafe std.bx* InitializeAuxAllocator(std.bx* @this, std.CopyAss
 	return @this;
 }
 
-internal static unsafe std.bx* InitializeAuxMapAllocator(std.bx* @this, std.CopyAssignHelperB* allocator)
+internal static unsafe std.bx* InitializeAuxHandlerAllocator(std.bx* @this, std.CopyAssignHelperB* allocator)
 {
 	return @this;
 }
@@ -2675,9 +2675,9 @@ internal static unsafe e_QSR_RESULT BM_Initialize(sbyte* szBookmarkSettings, voi
 	pList = (std.bs*)((nint)pReceiver + 8);
 	*((std._Aux_cont**)pList) = AllocateAuxContainer((std.bx*)((nint)pList + 4), 1u);
 	InitializeAuxContainer(*((std._Aux_cont**)pList), (std._Container_base_aux*)pList);
-	pHead = AllocateTreeNodes((std.bz*)((nint)pList + 8), 1u);
-	AssignTreeNodeLink((std.ca*)((nint)pList + 12), GetTreeLeftLink(pHead), &pHead);
-	AssignTreeNodeLink((std.ca*)((nint)pList + 12), GetTreeRightLink(pHead), &pHead);
+	pHead = AllocateMessageNodes((std.bz*)((nint)pList + 8), 1u);
+	AssignMessageNodeLink((std.ca*)((nint)pList + 12), GetMessageNodeNext(pHead), &pHead);
+	AssignMessageNodeLink((std.ca*)((nint)pList + 12), GetMessageNodePrev(pHead), &pHead);
 	*((std.bv._Node**)((nint)pList + 20)) = pHead;
 	*((void**)((nint)pReceiver + 36)) = CreateEventA(null, 0, 1, null);
 	*((void**)((nint)pReceiver + 772)) = CreateEventA(null, 0, 0, null);
@@ -2775,8 +2775,8 @@ internal static unsafe void RunMessageQueue(object pReceiver)
 	FreeServerHandle((ServerHandle*)((nint)pThis + 856));
 	FreeClientHandle((ClientHandle*)((nint)pThis + 860));
 	GCHandle.FromIntPtr(new IntPtr(*((void**)((nint)pThis + 864)))).Free();
-	ClearMessageTree((std.bs*)((nint)pThis + 8));
-	DestroyTreeHead((std.bt*)((nint)pThis + 8));
+	ClearMessageList((std.bs*)((nint)pThis + 8));
+	DestroyMessageListHead((std.bt*)((nint)pThis + 8));
 	CloseHandle(*((void**)((nint)pThis + 36)));
 	CloseHandle(*((void**)((nint)pThis + 772)));
 	CloseHandle(*((void**)((nint)pThis + 780)));
@@ -2868,18 +2868,18 @@ internal static unsafe void InsertMessageByPriority(MessageQueue* @this, CbmBook
 {
 	std.bs* pList = (std.bs*)((nint)@this + 4);
 	std.bv._Node* pHead = *((std.bv._Node**)((nint)pList + 20));
-	std.bv._Node* pNext = *GetTreeLeftLink(pHead);
-	while ((pNext != pHead) && (GetMessagePriority(*GetTreeMessageValue(pNext)) >= GetMessagePriority(pMessage)))
+	std.bv._Node* pNext = *GetMessageNodeNext(pHead);
+	while ((pNext != pHead) && (GetMessagePriority(*GetMessageNodeValue(pNext)) >= GetMessagePriority(pMessage)))
 	{
-		pNext = *GetTreeLeftLink(pNext);
+		pNext = *GetMessageNodeNext(pNext);
 	}
-	std.bv._Node* pPrev = *GetTreeRightLink(pNext);
-	std.bv._Node* pNode = AllocateTreeNodes((std.bz*)((nint)pList + 8), 1u);
-	AssignTreeNodeLink((std.ca*)((nint)pList + 12), GetTreeLeftLink(pNode), &pNext);
-	AssignTreeNodeLink((std.ca*)((nint)pList + 12), GetTreeRightLink(pNode), &pPrev);
-	AssignMessagePointer((std.CopyAssignHelperA*)((nint)pList + 16), GetTreeMessageValue(pNode), &pMessage);
-	*GetTreeLeftLink(pPrev) = pNode;
-	*GetTreeRightLink(pNext) = pNode;
+	std.bv._Node* pPrev = *GetMessageNodePrev(pNext);
+	std.bv._Node* pNode = AllocateMessageNodes((std.bz*)((nint)pList + 8), 1u);
+	AssignMessageNodeLink((std.ca*)((nint)pList + 12), GetMessageNodeNext(pNode), &pNext);
+	AssignMessageNodeLink((std.ca*)((nint)pList + 12), GetMessageNodePrev(pNode), &pPrev);
+	AssignMessagePointer((std.CopyAssignHelperA*)((nint)pList + 16), GetMessageNodeValue(pNode), &pMessage);
+	*GetMessageNodeNext(pPrev) = pNode;
+	*GetMessageNodePrev(pNext) = pNode;
 	*((int*)((nint)pList + 24)) = *((int*)((nint)pList + 24)) + 1;
 }
 
