@@ -1,5 +1,5 @@
 // Stand-in for the C++/CLI runtime's module start-up (the part of msvcm that a mixed DLL links):
-// the types and the bookkeeping that the first commit's start-up functions use. The host's CLR
+// the types and the bookkeeping that the module's start-up functions use. The host's CLR
 // runs that start-up for a mixed DLL; under Mono nothing calls it.
 using System;
 using System.Runtime.InteropServices;

@@ -1,6 +1,6 @@
 // Stand-in for the MSVC STL (checked iterators) that the C++ module was built with: the
 // std types it names, sized for the 32-bit layout, and the template members that Module1
-// calls but that the first commit does not hold. List nodes are next (+0), prev (+4), value (+8).
+// calls but does not hold. List nodes are next (+0), prev (+4), value (+8).
 using System.Runtime.InteropServices;
 
 namespace std

@@ -7,7 +7,7 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using Xunit;
 
-// job 9: the host example starts the driver on the 32-bit runtime (example/run-driver)
+// the host example starts the driver on the 32-bit runtime (example/run-driver)
 public class DriverTests
 {
     static string RunDriverScript([CallerFilePath] string sTestFile = "")
